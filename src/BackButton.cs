@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class BackButton : MonoBehaviour {
+
+	tfMain main;
+
+	void Awake () {
+		main = Camera.mainCamera.GetComponent<tfMain>();
+	}
+
+	void OnPress(bool down) {
+		main.touchedUI = true;
+	}
+
+	/// <summary>
+	/// Goes back on select rather than on click.
+	/// </summary>
+	void OnSelect(bool selected) {
+		main.touchedUI = true;
+		tfMain.uiManager.Back();
+
+	}
+}

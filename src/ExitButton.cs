@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Contains no behaviour.
+/// </summary>
+public class ExitButton : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GPGInitNo : MonoBehaviour {
+
+	void OnClick () {
+		// Turns off the play services sign-in.
+		SocialManager.DisableGPG();
+	}
+}

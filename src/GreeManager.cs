@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no fields or behaviour.
+/// </summary>
+public class GreeManager : MonoBehaviour {
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Listener receives the data and a context string that describes it.
+/// </summary>
+public delegate void NotificationListener<T>(T data, string context);
