@@ -13,6 +13,7 @@ public class Crab : MovingObject {
 	public const int CLAWS_DOWN = SETTLE + 1;
 	public const int HAPPY = CLAWS_DOWN + 1;
 	public const int STATE_COUNT = HAPPY + 1;
+	public const int SPAWN_BELOW = WALK, ACTIVE_STATE = WALK;
 
 	/// <summary>
 	/// Only the y offset is used; the catching circle sits 25 above the crab's position.

@@ -10,6 +10,7 @@ public class Finger : MovingObject {
 	public const int TAPPING = STRAIGHT + 1;
 	public const int DOUBLE_TAP = TAPPING + 1;
 	public const int STATE_COUNT = DOUBLE_TAP + 1;
+	public const int SINGLE = TAPPING, DOUBLE = DOUBLE_TAP, TAP = DOUBLE_TAP;
 	public const int MAX_SPEED = 100;
 	public const int MAX_ACCELERATION = 600;
 

@@ -33,6 +33,7 @@ public class PiranhaFish : Fish
     public const int ATTACK = 100;
     public const int FRENZY = 101;
     public const int RETURN = 102;
+    public const int PRIEST = PIRANHA_FISH, SPAWN = IDLE, CHARGE = DASH, DROWN = FALL;
 
     #endregion
 

@@ -10,6 +10,8 @@ public class ProtesterBoat : Boat
 
     private const int GTFO_MAX_SPEED = 300;
 
+    private const int idle = IDLE, approachingWaypoint = TO_WAYPOINT, waiting = WAITING;
+
     public bool active;
 
     public bool gtfo;

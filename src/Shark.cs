@@ -17,6 +17,9 @@ public class Shark : MovingObject
 	
 	public const int AVOID = 6;
 	
+	// No shark state kills all, so KILLALL is one no shark takes and every shark stays subject to out-of-bounds removal.
+	public const int STALKER = ATTACK_FISH, KILLALL = 7;
+	
 	/// <summary>
 	/// Equals the highest state value (AVOID), not the number of states.
 	/// </summary>
@@ -311,7 +314,7 @@ public class Shark : MovingObject
 				mouthInAction = true;
 				sharkHeadAnim.Play("MouthBite");
 				sharkHeadAnim.animationCompleteDelegate = FinishedOpen;
-				this.tfMain.soundManager.PlaySharkBite();
+				tfMain.soundManager.PlaySharkBite();
 			}
 			fishAteCount ++;
 			fish.ChangeState(7);

@@ -1,0 +1,37 @@
+// Stand-in for NGUI's UISlider and UICheckbox (NGUI is not available here).
+using System;
+using UnityEngine;
+
+public class UISlider : MonoBehaviour {
+	float value = 1f;
+
+	public float sliderValue {
+		get { return value; }
+		set { this.value = Math.Clamp(value, 0f, 1f); }
+	}
+
+	// Tells the slider's object its value, as NGUI does when the thumb is redrawn.
+	public void ForceUpdate() {
+		gameObject.SendMessage("OnSliderChange", value);
+	}
+}
+
+public class UICheckbox : MonoBehaviour {
+	public UISprite checkSprite;
+	bool isCheckedNow;
+
+	// A new value is announced to the checkbox's object with OnActivate(value).
+	public bool isChecked {
+		get { return isCheckedNow; }
+		set {
+			if (value == isCheckedNow) return;
+			isCheckedNow = value;
+			gameObject.SendMessage("OnActivate", value);
+		}
+	}
+
+	// A click toggles the box; a disabled checkbox ignores clicks (StoreItemButton relies on it).
+	void OnClick() {
+		if (enabled) isChecked = !isChecked;
+	}
+}
