@@ -23,7 +23,7 @@ public static class NotificationDispatcher<T>
 	
 	public static void Post(T data, string context)
 	{
-        foreach (NotificationListener<T> listener in receivers)
+        foreach (NotificationListener<T> listener in receivers.ToArray())
         {
             listener(data, context);
         }

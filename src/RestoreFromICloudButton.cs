@@ -6,6 +6,9 @@ public class RestoreFromICloudButton : MonoBehaviour {
 	}
 	
 	void OnClick() {
+		tfMain.uiManager.ShowLoading();
+		NotificationDispatcher<int>.AddReceiver(CloudDataLoaded);
+		GamePrefs.RestoreAllFromGPGCloud();
 	}
 
     /// <summary>

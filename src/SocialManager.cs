@@ -219,7 +219,7 @@ public class SocialManager : MonoBehaviour {
 	}
 	
 	public static void FacebookLoginSucceeded() {
-		FacebookManager.preLoginSucceededEvent -= FacebookLoginSucceeded;
+		FacebookManager.sessionOpenedEvent -= FacebookLoginSucceeded;
 		
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
 		parameters.Add("app_id", FACEBOOK_KEY);

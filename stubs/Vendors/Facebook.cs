@@ -42,7 +42,6 @@ public static class FacebookManager
 {
 #pragma warning disable CS0067 // declared for the game's handlers; this stand-in never raises it
 	public static event Action<string> loginFailedEvent;
-	public static event Action preLoginSucceededEvent;
 	public static event Action<bool> facebookComposerCompletedEvent;
 #pragma warning restore CS0067
 	public static event Action sessionOpenedEvent;
