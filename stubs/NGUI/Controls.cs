@@ -17,8 +17,22 @@ public class UISlider : MonoBehaviour {
 }
 
 public class UICheckbox : MonoBehaviour {
-	public UISprite checkSprite;
+	UISprite mark;
 	bool isCheckedNow;
+
+	// The tick sprite is set in the missing scene; here a blank child "Checkmark" stands for it.
+	public UISprite checkSprite {
+		get {
+			if (mark == null) {
+				GameObject o = Engine.Placeholder("Checkmark");
+				o.transform.parent = transform;
+				if (!gameObject.active) o.SetActiveRecursively(false);
+				mark = o.AddComponent<UISprite>();
+			}
+			return mark;
+		}
+		set { mark = value; }
+	}
 
 	// A new value is announced to the checkbox's object with OnActivate(value).
 	public bool isChecked {
