@@ -34,14 +34,22 @@ public class UICheckbox : MonoBehaviour {
 		set { mark = value; }
 	}
 
-	// A new value is announced to the checkbox's object with OnActivate(value).
+	bool started;
+
+	// A new value is announced to the checkbox's object with OnActivate(value) once the checkbox has
+	// started; before that it is only kept, and Start announces the value it starts with.
 	public bool isChecked {
 		get { return isCheckedNow; }
 		set {
 			if (value == isCheckedNow) return;
 			isCheckedNow = value;
-			gameObject.SendMessage("OnActivate", value);
+			if (started) gameObject.SendMessage("OnActivate", value);
 		}
+	}
+
+	void Start() {
+		started = true;
+		gameObject.SendMessage("OnActivate", isCheckedNow);
 	}
 
 	// A click toggles the box; a disabled checkbox ignores clicks (StoreItemButton relies on it).
