@@ -196,7 +196,7 @@ public class SpecialMode : Mode
 			}
 			else
 			{
-				world.enabledBubbles[0].Pop( false );
+				world.enabledBubbles[i].Pop( false );
 			}
 		}
 
