@@ -28,7 +28,7 @@ public class RoundTests
 		return FormattableString.Invariant($"{kind} {(point.x - centre.x) / unitsPerPixel + Screen.width / 2f} {(point.y - centre.y) / unitsPerPixel + Screen.height / 2f}");
 	}
 
-	// Runs the command that ends the round's tutorial (a tap), then frames until the game-over panel shows.
+	// Runs the given command (the tap that ends the tutorial, while it is on), then frames until the game-over panel shows.
 	static string ToGameOver(Play play, string tap)
 	{
 		string output = play.Run("frames 1", tap);
