@@ -20,9 +20,6 @@ public class HudUseItem : MonoBehaviour {
 	
 	void Awake() {
 		main = Camera.mainCamera.GetComponent<tfMain>();
-	}
-	
-	void Start() {
 		itemSprite = this.gameObject.transform.FindChild("ItemSprite").GetComponent<UISprite>();
 		backgroundSprite = this.gameObject.transform.FindChild("Background").GetComponent<UISprite>();
 		hudMenu = this.gameObject.transform.parent.parent.parent.parent.GetComponent<HudMenu>();

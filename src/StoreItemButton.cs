@@ -84,6 +84,7 @@ public class StoreItemButton : MonoBehaviour {
 		
 		unlockObject = gameObject.transform.Find("Unlock").gameObject;
 		tweenUnlock = unlockObject.GetComponent<TweenScale>();
+		tweenUnlock.eventReceiver = gameObject;
 		unlockScale = unlockObject.transform.localScale;
 		temp.Set(0.0f, 0.0f, 0.0f);
 		unlockObject.transform.localScale = temp;

@@ -17,17 +17,39 @@ public class UISlider : MonoBehaviour {
 }
 
 public class UICheckbox : MonoBehaviour {
-	public UISprite checkSprite;
+	UISprite mark;
 	bool isCheckedNow;
 
-	// A new value is announced to the checkbox's object with OnActivate(value).
+	// The tick sprite is set in the missing scene; here a blank child "Checkmark" stands for it.
+	public UISprite checkSprite {
+		get {
+			if (mark == null) {
+				GameObject o = Engine.Placeholder("Checkmark");
+				o.transform.parent = transform;
+				if (!gameObject.active) o.SetActiveRecursively(false);
+				mark = o.AddComponent<UISprite>();
+			}
+			return mark;
+		}
+		set { mark = value; }
+	}
+
+	bool started;
+
+	// A new value is announced to the checkbox's object with OnActivate(value) once the checkbox has
+	// started; before that it is only kept, and Start announces the value it starts with.
 	public bool isChecked {
 		get { return isCheckedNow; }
 		set {
 			if (value == isCheckedNow) return;
 			isCheckedNow = value;
-			gameObject.SendMessage("OnActivate", value);
+			if (started) gameObject.SendMessage("OnActivate", value);
 		}
+	}
+
+	void Start() {
+		started = true;
+		gameObject.SendMessage("OnActivate", isCheckedNow);
 	}
 
 	// A click toggles the box; a disabled checkbox ignores clicks (StoreItemButton relies on it).

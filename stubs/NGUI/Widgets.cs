@@ -33,7 +33,10 @@ public class UIInput : MonoBehaviour {
 	public string text { get; set; } = "";
 }
 
-public class SpringPanel : MonoBehaviour { }
+// NGUI adds and enables a spring only while it scrolls a panel; none scrolls here, so it stays off.
+public class SpringPanel : MonoBehaviour {
+	public SpringPanel() { enabled = false; }
+}
 
 // A one-column list: when repositionNow is set, the active children are laid out top to bottom,
 // cellHeight apart, at x 0, keeping their z.
