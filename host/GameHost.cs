@@ -147,7 +147,7 @@ public class GameHost
 		return o.transform.parent == null ? o.name : Path(o.transform.parent.gameObject) + "/" + o.name;
 	}
 
-	// Prints the screen: the active UI, the mode, the score, the music and the chest.
+	// Prints the screen: the active UI, the mode, the score, the music, the last sound and the chest.
 	public void Show()
 	{
 		foreach (Transform t in Under(anchor.transform))
@@ -158,7 +158,7 @@ public class GameHost
 			Engine.Log(Path(t.gameObject).Substring(Path(anchor).Length + 1) + text);
 		}
 		Engine.Log("mode: " + tfMain.currentMode.GetType().Name + "  score: " + Mode.score);
-		Engine.Log("playing: " + string.Join(", ", mainCamera.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name)));
+		Engine.Log("playing: " + string.Join(", ", mainCamera.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name)) + (AudioSource.lastOneShot == null ? "" : "  last sound: " + AudioSource.lastOneShot));
 		Engine.Log("Chest: " + GamePrefs.GetInt("Chest"));
 	}
 
