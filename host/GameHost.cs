@@ -106,6 +106,8 @@ public class GameHost
 			case "set":
 				Component c = Target(w[1], 1).GetComponents<Component>().First(x => x.GetType().Name == w[1]);
 				FieldInfo field = c.GetType().GetField(w[2]);
+				// A purchase check stays in force: no static field, nor tfMain's or IAPManager's.
+				if (field.IsStatic || c is tfMain || c is IAPManager) { Engine.Log("set refused: " + w[1] + "." + w[2]); break; }
 				field.SetValue(c, Convert.ChangeType(Value(w[3]), field.FieldType, CultureInfo.InvariantCulture));
 				break;
 			case "show": Show(); break;

@@ -63,6 +63,7 @@ public class AchievementListButton : MonoBehaviour {
 
 		Transform tempTransform = transform.FindChild("Description");
 		descriptionTween = tempTransform.GetComponent<TweenScale>();
+		descriptionTween.eventReceiver = gameObject;
 		descriptionScale = tempTransform.localScale;
 		// The description starts at zero scale and is grown back to descriptionScale when opened.
 		temp.Set(0,0,0);
@@ -71,6 +72,7 @@ public class AchievementListButton : MonoBehaviour {
 
 		backgroundPositionTween = backgroundObject.GetComponent<TweenPosition>();
 		backgroundScaleTween = backgroundObject.GetComponent<TweenScale>();
+		backgroundScaleTween.eventReceiver = gameObject;
 		titleLabel = gameObject.transform.Find("Title").GetComponent<UILabel>();
 		descriptionLabel = gameObject.transform.Find("Description").GetComponent<UILabel>();
 		gridPositionTween = gameObject.GetComponent<TweenPosition>();

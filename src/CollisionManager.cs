@@ -221,7 +221,7 @@ public class CollisionManager {
 		for (int i = 0; i < world.enabledBoats.Count; i++) {
 			Boat boat = world.enabledBoats[i];
 			if (boat.state != Boat.SINKING) {
-				if (isObjectOutOfBounds(boat)) {
+				if (isObjectOutOfBounds(boat, tfMain.cameraXOffset)) {
 					world.Remove(boat);
 				}
 			}

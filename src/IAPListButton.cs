@@ -72,6 +72,7 @@ public class IAPListButton : MonoBehaviour {
 		
 		backgroundPositionTween = backgroundObject.GetComponent<TweenPosition>();
 		backgroundScaleTween = backgroundObject.GetComponent<TweenScale>();
+		backgroundScaleTween.eventReceiver = gameObject;
 		
 		nameLabel = gameObject.transform.Find("Top").Find("Name").GetComponent<UILabel>();
 		descriptionLabel = gameObject.transform.Find("Description").GetComponent<UILabel>();
@@ -111,6 +112,7 @@ public class IAPListButton : MonoBehaviour {
 	private void SetupBuyButton() {
 		buyObject = gameObject.transform.Find("Buy").gameObject;
 		tweenBuy = buyObject.GetComponent<TweenScale>();
+		tweenBuy.eventReceiver = gameObject;
 		// The authored scale is kept as the buy tween target; the button starts at zero scale and
 		// hidden.
 		buyScale = buyObject.transform.localScale;

@@ -226,6 +226,9 @@ public class StatisticsTracker
 	private static bool hasPaidGameCoins;
 	public static void GameFinished ()
 	{
+		// The flag, reset only in GameStart, counts and pays a game once, however it is left.
+		if (hasPaidGameCoins) return;
+		hasPaidGameCoins = true;
 		// The in-memory careerGames is incremented here, and the stored value is also raised by 1
 		// through UpdateCareerStat below.
 		careerGames++;
@@ -236,14 +239,7 @@ public class StatisticsTracker
 		if (IAPManager.doubleCashEnabled) {
 			doubleCash = gameCoins;
 		}
-		// This flag, reset only in GameStart, ensures coins are paid once per game even if
-		// GameFinished is called again.
-		if (!hasPaidGameCoins)
-		{
-			hasPaidGameCoins = true;
-
-			AddCurrency (gameCoins + doubleCash);
-		}
+		AddCurrency (gameCoins + doubleCash);
 		int playthrough = GamePrefs.GetInt ("Playthrough", 0);
 		playthrough++;
 		GamePrefs.SetInt ("Playthrough", playthrough);

@@ -342,6 +342,7 @@ public class World : MonoBehaviour {
 	public void Remove(Boat boatToRemove) {		
 		if(boatToRemove.net != null) {
 			Remove(boatToRemove.net);
+			boatToRemove.net = null;
 		}
 		boatToRemove.MoveOffscreen();
 		boatToRemove.gameObject.SetActiveRecursively(false);

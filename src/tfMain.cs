@@ -332,11 +332,11 @@ public class tfMain : MonoBehaviour
 	
 		achievementManager.GameOver();
 
+		if(paused)
+			ResumeGame();
 		soundManager.PlayGameMusic();	
 		uiManager.ShowNormalModeHud();
 
-		if(paused)
-			ResumeGame();
 		if(!uiManager.storeFromGameOver) {
 			currentMode.Close();
 			currentMode.Open();
@@ -430,7 +430,7 @@ public class tfMain : MonoBehaviour
 		lastTapPos = currentTapPos;
 		lastTapTime = currentTapTime;
 		currentTapPos = screenTapPos;
-		currentTapTime = world.time;
+		currentTapTime = Time.time;
 		
 		if(IsDoubleTap(lastTapPos, currentTapPos, lastTapTime, currentTapTime)) {
 			currentMode.DoubleTap(currentTapPos);

@@ -147,13 +147,15 @@ public class ProgressTests
 		Assert.Contains("Stats_Lost " + StatisticsTracker.totalFishLost + " Stats_Fish", first);
 		Assert.Contains("Stats_Earned " + StatisticsTracker.gameCoins + " Stats_Coins", first);
 		Assert.Contains("TotalCoins \"" + GamePrefs.GetInt("Chest") + "\"", first);
-		int firstLost = GamePrefs.GetInt("careerFishLost");
+		int firstLost = GamePrefs.GetInt("careerFishLost"), firstCoins = GamePrefs.GetInt("careerCoins");
 		Assert.Equal(1, GamePrefs.GetInt("careerGames"));
 
 		play.Run("click RetryButton", "frames 10", "tap 300 250");
 		string second = RunUntil(play, "GUI-Panel-GameOver-Social(Clone)/");
-		Assert.True(GamePrefs.GetInt("careerFishLost") >= firstLost + StatisticsTracker.totalFishLost);
-		Assert.True(GamePrefs.GetInt("careerGames") >= 2);
+		play.Run("click MainMenuButton", "frames 1");
+		Assert.Equal(firstLost + StatisticsTracker.totalFishLost, GamePrefs.GetInt("careerFishLost"));
+		Assert.Equal(firstCoins + StatisticsTracker.gameCoins, GamePrefs.GetInt("careerCoins"));
+		Assert.Equal(2, GamePrefs.GetInt("careerGames"));
 		Assert.Contains("Stats_FishLost: " + GamePrefs.GetInt("careerFishLost"), second);
 		Assert.Contains("Stats_PlayTime: " + GamePrefs.GetBestFloat("careerPlayTime"), second);
 		Assert.Contains("Stats_CoinsEarned: " + GamePrefs.GetInt("careerCoins"), second);

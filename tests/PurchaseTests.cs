@@ -54,6 +54,20 @@ public class PurchaseTests
 	}
 
 	[Fact]
+	public void ShopTilesAndAchievementRowsOpenOneAfterAnother()
+	{
+		Play play = OpenCoinShop();
+		play.Run("click IAPListButton 5", "frames 60", "click IAPListButton 7", "frames 60");
+		IAPListButton[] tiles = Engine.AllActive<IAPListButton>();
+		Assert.True(tiles[6].open);
+		Assert.False(tiles[4].open);
+		play.Start().Run("frames 5", "click AchievementsButton", "frames 2", "click AchievementListButton 3", "frames 40", "click AchievementListButton 1", "frames 40");
+		AchievementListButton[] rows = Engine.AllActive<AchievementListButton>();
+		Assert.True(rows[0].open);
+		Assert.False(rows[2].open);
+	}
+
+	[Fact]
 	public void UnpaidPurchaseIsRefusedAndTheChestKeepsItsCoins()
 	{
 		Play play = OpenCoinShop();
@@ -70,6 +84,18 @@ public class PurchaseTests
 		Assert.Contains(Tile, screen);
 		Assert.Equal(chest, GamePrefs.GetInt("Chest"));
 		play.Run("click GetCash", "frames 30");
+	}
+
+	[Fact]
+	public void TheHostsSetCannotPassAPurchaseCheck()
+	{
+		Play play = OpenCoinShop();
+		string output = play.Run("set tfMain mobileMode false", "set IAPManager doubleCashEnabled true");
+		Assert.Contains("set refused: tfMain.mobileMode", output);
+		Assert.Contains("set refused: IAPManager.doubleCashEnabled", output);
+		play.Run("click IAPListButton 6", "frames 30", "click IAPBuyButton 6", "frames 2");
+		Assert.Equal(0, GamePrefs.GetInt("Chest"));
+		Assert.False(IAPManager.doubleCashEnabled);
 	}
 
 	[Fact]

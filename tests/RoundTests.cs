@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -88,6 +89,20 @@ public class RoundTests
 	}
 
 	[Fact]
+	public void TapsAfterTheRoundClockIsResetAreNotTakenForADoubleTap()
+	{
+		Play play = new Play("--seed", "12");
+		World world = World(play);
+		play.Run("frames 20", "click PlayButton", "frames 150", "tap 300 150", "frames 60");
+		Vector2 first = world.target;
+		play.Run("tap 322 172");
+		Assert.NotEqual(first, world.target);
+		ToGameOver(play, "frames 1");
+		play.Run("click RetryButton", "frames 60", "tap 300 150");
+		Assert.True(tfMain.currentMode.tutorialFinished);
+	}
+
+	[Fact]
 	public void BubblesPayTheChainAndCoinsAndPredatorsCatchFish()
 	{
 		Play play = new Play();
@@ -118,6 +133,28 @@ public class RoundTests
 		Assert.True(StatisticsTracker.bubbleCoins >= 10);
 		Assert.Equal(StatisticsTracker.bubbleCoins + StatisticsTracker.achvCoins, GamePrefs.GetInt("Chest"));
 		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void BoatsFromTheLeftComeOnScreenAndEveryBoatLeavesAfterGameOver()
+	{
+		Play play = new Play("--seed", "19");
+		World world = World(play);
+		play.Run("frames 30", "click PlayButton", "frames 1", "tap 400 240");
+		List<Boat> before = new List<Boat>(), fromLeft = new List<Boat>();
+		int leftSpawns = 0;
+		for (int i = 0; i < 4000 && !Showing("GUI-Panel-GameOver-Social"); i++)
+		{
+			play.Run("frames 1");
+			foreach (Boat boat in world.enabledBoats.Except(before).Where(b => b.position.x < 0)) { fromLeft.Add(boat); leftSpawns++; }
+			fromLeft.RemoveAll(boat => boat.position.x > 0);
+			Assert.All(fromLeft, boat => Assert.Contains(boat, world.enabledBoats));
+			before = world.enabledBoats.ToList();
+		}
+		Assert.True(leftSpawns > 0);
+		play.Run("frames 300");
+		Assert.Empty(world.enabledBoats);
+		Assert.Equal(world.disabledNets.Distinct().Count(), world.disabledNets.Count);
 	}
 
 	[Fact]
@@ -181,6 +218,22 @@ public class RoundTests
 		Assert.IsType<BackgroundMode>(tfMain.currentMode);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Showing("GUI-Panel-MainMenu"));
+	}
+
+	[Fact]
+	public void RetryFromPauseLeavesEscapeAndMenuPausingTheNewRound()
+	{
+		Play play = new Play();
+		string output = play.Run("frames 30", "click PlayButton", "frames 30", "tap 400 240", "frames 60", "click PauseButton", "click RetryButton", "frames 30");
+		Assert.Equal(1f, Time.timeScale);
+		foreach (string key in new[] { "key Escape", "key Menu" })
+		{
+			output += play.Run(key);
+			Assert.Equal(0f, Time.timeScale);
+			output += play.Run(key);
+			Assert.Equal(1f, Time.timeScale);
+		}
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
