@@ -10,7 +10,8 @@ public static class Program
 		while (!host.quit && (line = Console.ReadLine()) != null)
 		{
 			Console.WriteLine("> " + line);
-			host.Run(line);
+			try { host.Run(line); }
+			catch (Exception e) { Console.WriteLine(e.Message); }
 		}
 	}
 }
