@@ -49,8 +49,8 @@ public class AchievementGrid : MonoBehaviour {
 		// The prefab must sit in a Resources folder under this exact name.
 		GameObject item = Instantiate(Resources.Load("GUI-ListItem-Achievement")) as GameObject;
 		item.transform.parent = gameObject.transform;
-		// temp is the unit scale here, which stops parenting from changing the item's size.
-		item.transform.localScale = temp;
+		// The unit scale stops parenting from changing the item's size.
+		item.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 		item.SetActiveRecursively(display);
 
 		AchievementListButton itemScript = item.GetComponent<AchievementListButton>();
@@ -67,7 +67,7 @@ public class AchievementGrid : MonoBehaviour {
 	public void AddItem(string name, string description, int cashAmount, string spriteName, bool unlocked, int id, double progress) {
 		GameObject item = Instantiate(Resources.Load("GUI-ListItem-Achievement")) as GameObject;
 		item.transform.parent = gameObject.transform;
-		item.transform.localScale = temp;
+		item.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 		item.SetActiveRecursively(true);
 		
 		AchievementListButton itemScript = item.GetComponent<AchievementListButton>();
@@ -91,8 +91,7 @@ public class AchievementGrid : MonoBehaviour {
 
 	/// Gets the position of an achievement down the grid and shifts the grid to match
 	private void FocusOnItem() {
-		// Reusing temp here means later items get a scale taken from a position, since temp is not
-		// set back to one.
+		// temp is scratch here; new items are given the unit scale, not temp.
 		temp.Set(0,0,0);
 
 		worldDiff = selectedAchievement.transform.position;

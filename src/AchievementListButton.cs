@@ -209,7 +209,7 @@ public class AchievementListButton : MonoBehaviour {
 			backgroundScaleTween.callWhenFinished = "FinishedScaleUp";
 
 			temp = backgroundObject.transform.localPosition;
-			backgroundPositionTween.from = -temp;
+			backgroundPositionTween.from = temp;
 			temp.y -= 51f;
 			backgroundPositionTween.to = temp;
 			backgroundPositionTween.Play(true);
@@ -294,6 +294,8 @@ public class AchievementListButton : MonoBehaviour {
 		descriptionTween.from = descriptionLabel.transform.localScale;
 		descriptionTween.to = descriptionScale;
 		descriptionTween.Play(true);
+		// The shrink's finish call would hide the label again once it has grown.
+		descriptionTween.callWhenFinished = "";
 	}
 
 	private void ScaleDescriptionDown() {

@@ -17,7 +17,7 @@ public class BackButton : MonoBehaviour {
 	/// </summary>
 	void OnSelect(bool selected) {
 		main.touchedUI = true;
-		tfMain.uiManager.Back();
+		if (selected) tfMain.uiManager.Back();
 
 	}
 }

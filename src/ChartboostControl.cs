@@ -24,7 +24,9 @@ public class ChartBoostControl : MonoBehaviour {
 				// threshold so no later ad shows.
 				if( !IAPManager.fishUnlockEnabled && !IAPManager.doubleCashEnabled ) {
 					tfMain.uiManager.ShowChartboostPanel();
-					// Handlers are added on every showing, so repeated ads subscribe them again.
+					// Handlers left from an earlier showing are taken off first, so each event fires once.
+					ChartBoostAndroidManager.didFailToLoadInterstitialEvent -= InterstitialFailed;
+					ChartBoostAndroidManager.didFinishInterstitialEvent -= InterstitialFinished;
 					ChartBoostAndroidManager.didFailToLoadInterstitialEvent += InterstitialFailed;
 		   			ChartBoostAndroidManager.didFinishInterstitialEvent	+= InterstitialFinished;
 					ChartBoostAndroid.showInterstitial(null);

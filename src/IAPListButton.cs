@@ -331,6 +331,8 @@ public class IAPListButton : MonoBehaviour {
 		tweenBuy.from = buyObject.transform.localScale;
 		tweenBuy.to = buyScale;
 		tweenBuy.Play(true);
+		// The collapse's finish call would hide the button again once it has grown.
+		tweenBuy.callWhenFinished = "";
 	}
 	
 	public void ScaleBuyDown() {

@@ -19,6 +19,6 @@ public class MainMenuButton : MonoBehaviour {
     void OnSelect(bool selected)
     {
         main.touchedUI = true;
-        main.EndGame();
+        if (selected) main.EndGame();
     }
 }

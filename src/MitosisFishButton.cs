@@ -19,6 +19,6 @@ public class MitosisFishButton : MonoBehaviour {
     void OnSelect(bool selected)
     {
         main.touchedUI = true;
-        tfMain.storeMode.LaunchMitosisFish();
+        if (selected) tfMain.storeMode.LaunchMitosisFish();
     }
 }

@@ -23,7 +23,12 @@ public static class NotificationDispatcher<T>
 	
 	public static void Post(T data, string context)
 	{
-        foreach (NotificationListener<T> listener in receivers.ToArray())
+        NotificationListener<T>[] listeners;
+        lock (receivers)
+        {
+            listeners = receivers.ToArray();
+        }
+        foreach (NotificationListener<T> listener in listeners)
         {
             listener(data, context);
         }

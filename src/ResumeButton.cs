@@ -14,11 +14,11 @@ public class ResumeButton : MonoBehaviour {
     }
 
     /// <summary>
-    /// Fires on select as well as deselect, resuming either way.
+    /// Resumes on selection, not on deselection.
     /// </summary>
     void OnSelect(bool selected)
     {
         main.touchedUI = true;
-        main.ResumeGame();
+        if (selected) main.ResumeGame();
     }
 }

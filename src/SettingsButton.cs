@@ -14,11 +14,11 @@ public class SettingsButton : MonoBehaviour {
     }
 
     /// <summary>
-    /// Settings open through the static UI manager on any select change.
+    /// Settings open through the static UI manager on selection, not on deselection.
     /// </summary>
     void OnSelect(bool selected)
     {
         main.touchedUI = true;
-        tfMain.uiManager.ShowSettings();
+        if (selected) tfMain.uiManager.ShowSettings();
     }
 }

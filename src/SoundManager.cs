@@ -150,8 +150,8 @@ public class SoundManager : MonoBehaviour {
 			}
 				
 			// Below 0.1 both are forced to 0, which mutes them through SetSoundVolume and
-			// SetMusicVolume.
-			if(musicSource.volume <= 0.1f && soundSource.volume <= 0.1f) {
+			// SetMusicVolume; a source muted when the fade began counts as faded.
+			if((prevMusicMute || musicSource.volume <= 0.1f) && (prevSoundMute || soundSource.volume <= 0.1f)) {
 				if(!prevSoundMute) {
 					SetSoundVolume(0);
 					soundSlider.SetValue(0);
@@ -188,8 +188,8 @@ public class SoundManager : MonoBehaviour {
 				if(!prevSoundMute) {
 					SetSoundVolume(prevSoundVolume + iosFadeOffsetHack);
 					soundSlider.SetValue(prevSoundVolume + iosFadeOffsetHack);
-					// The saved targets are cleared after restoring, so a later fade in with no
-					// fade out stops at once.
+					// The saved targets are cleared after restoring, so a later focus with no
+					// fade out fades nothing in.
 					prevSoundVolume = 0;
 				}
 				
@@ -254,7 +254,9 @@ public class SoundManager : MonoBehaviour {
 			FadeAllAudioOut();
 		} else if(focus) {
 			fadingOut = false;
-			fadingIn = true;
+			// Only targets saved by a fade out are faded back to; they are zero before the first
+			// fade out and once restored.
+			fadingIn = prevMusicVolume > 0 && prevSoundVolume > 0;
 			FadeAllAudioIn();
 		} else {
             Application.runInBackground = false; // prevent background sound playback when paused

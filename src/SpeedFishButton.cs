@@ -19,6 +19,6 @@ public class SpeedFishButton : MonoBehaviour {
     void OnSelect(bool selected)
     {
         main.touchedUI = true;
-        tfMain.storeMode.LaunchSpeedFish();
+        if (selected) tfMain.storeMode.LaunchSpeedFish();
     }
 }

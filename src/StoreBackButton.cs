@@ -14,11 +14,11 @@ public class StoreBackButton : MonoBehaviour {
     }
 
     /// <summary>
-    /// Closes the store on any select change, not only on selection.
+    /// Closes the store on selection, not on deselection.
     /// </summary>
     void OnSelect(bool selected)
     {
         main.touchedUI = true;
-        main.CloseStore();
+        if (selected) main.CloseStore();
     }
 }

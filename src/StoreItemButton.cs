@@ -402,6 +402,8 @@ public class StoreItemButton : MonoBehaviour {
 			tweenUnlock.from = unlockObject.transform.localScale;
 			tweenUnlock.to = unlockScale;
 			tweenUnlock.Play(true);
+			// The collapse's finish call would hide the panel again once it has grown.
+			tweenUnlock.callWhenFinished = "";
 		}
 	}
 	

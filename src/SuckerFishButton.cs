@@ -16,6 +16,6 @@ public class SuckerFishButton : MonoBehaviour {
 	/// </summary>
 	private void OnSelect(bool selected) {
 		main.touchedUI = true;
-		tfMain.storeMode.LaunchSuckerFish();
+		if (selected) tfMain.storeMode.LaunchSuckerFish();
 	}
 }

@@ -365,11 +365,11 @@ public class tfMain : MonoBehaviour
 			if(mobileMode) {
 				for(int i = 0; i < Input.touches.Length; i++) {
 					if(Input.touches[i].phase == TouchPhase.Began) {
-						// Every began or moved touch reports the first touch's position.
-						TouchDown(Camera.mainCamera.ScreenToWorldPoint(Input.GetTouch(0).position));
+						// Every began or moved touch reports its own position.
+						TouchDown(Camera.mainCamera.ScreenToWorldPoint(Input.GetTouch(i).position));
 					}
 					else if(Input.touches[i].phase == TouchPhase.Moved) {
-						TouchMove(Camera.mainCamera.ScreenToWorldPoint(Input.GetTouch(0).position));
+						TouchMove(Camera.mainCamera.ScreenToWorldPoint(Input.GetTouch(i).position));
 					} 
 				}
 			} 
@@ -379,7 +379,7 @@ public class tfMain : MonoBehaviour
 				{
 					TouchDown(refCamera.ScreenToWorldPoint(Input.mousePosition));
 				}
-				else if(Input.GetMouseButton(1) ) 
+				else if(Input.GetMouseButton(0) ) 
 				{
 					TouchMove(refCamera.ScreenToWorldPoint(Input.mousePosition));
 				} 

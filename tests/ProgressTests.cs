@@ -192,6 +192,40 @@ public class ProgressTests
 	}
 
 	[Fact]
+	public void FocusWithNoFadeOutKeepsTheSoundAndAMutedChannelLetsTheFadeOutEnd()
+	{
+		Play play = new Play();
+		AudioSource[] sources = play.host.mainCamera.GetComponents<AudioSource>();
+		play.Run("frames 5", "send SoundManager OnApplicationFocus true", "frames 30");
+		Assert.False(sources[1].mute || sources[2].mute);
+		play.Run("send SoundManager OnApplicationPause true", "frames 30", "send SoundManager OnApplicationPause false", "frames 30", "send SoundManager OnApplicationFocus true", "frames 30");
+		Assert.False(sources[1].mute || sources[2].mute);
+		Assert.Equal(0, GamePrefs.GetInt("SoundMute"));
+
+		play.Run("click SettingsButton", "send MusicMute OnActivate true", "send SoundManager OnApplicationFocus false", "frames 30");
+		Assert.True(sources[2].mute);
+		Assert.False(Application.runInBackground);
+		play.Run("send SoundManager OnApplicationFocus true", "frames 30");
+		Assert.False(sources[2].mute);
+		Assert.True(sources[1].mute);
+	}
+
+	[Fact]
+	public void AnOpenedRowSlidesItsBackgroundDownFromItsPlaceAndBack()
+	{
+		Play play = new Play();
+		play.Run("frames 5", "click AchievementsButton", "frames 2");
+		Transform background = Engine.AllActive<AchievementListButton>()[2].transform.Find("Background");
+		background.localPosition = new Vector3(0f, 20f, 0f);
+		play.Run("click AchievementListButton 3", "frames 1");
+		Assert.True(background.localPosition.y > 0f);
+		play.Run("frames 40");
+		Assert.Equal(-31f, background.localPosition.y, 2);
+		play.Run("click AchievementListButton 3", "frames 40");
+		Assert.Equal(20f, background.localPosition.y, 2);
+	}
+
+	[Fact]
 	public void CreditsScrollAndWrapAndBackReturns()
 	{
 		Play play = new Play();

@@ -53,6 +53,21 @@ public class RoundTests
 	}
 
 	[Fact]
+	public void ASecondFingerSteersToWhereItTouchesAndMoves()
+	{
+		Play play = new Play();
+		World world = World(play);
+		play.Run("frames 30");
+		foreach ((TouchPhase phase, Vector3 second) in new[] { (TouchPhase.Began, new Vector3(600, 300, 0)), (TouchPhase.Moved, new Vector3(250, 150, 0)) })
+		{
+			Input.touches = new[] { new Touch { phase = TouchPhase.Stationary, position = new Vector2(100, 100) }, new Touch { phase = phase, position = new Vector2(second.x, second.y) } };
+			play.host.Frame();
+			Vector3 touched = Camera.mainCamera.ScreenToWorldPoint(second);
+			Assert.Equal(new Vector2(touched.x, touched.y), world.target);
+		}
+	}
+
+	[Fact]
 	public void PlayStartsARoundWithTheHudAndTheTutorialFinger()
 	{
 		Play play = new Play();
@@ -218,6 +233,18 @@ public class RoundTests
 		Assert.IsType<BackgroundMode>(tfMain.currentMode);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Showing("GUI-Panel-MainMenu"));
+	}
+
+	[Fact]
+	public void BackResumeAndMainMenuActWhenSelectedNotWhenDeselected()
+	{
+		Play play = new Play();
+		play.Run("frames 30", "click SettingsButton", "frames 1", "click BackButton", "frames 1", "send BackButton OnSelect false", "frames 1");
+		Assert.False(play.host.quit);
+		play.Run("click PlayButton", "frames 1", "tap 400 240", "click PauseButton", "click ResumeButton", "send ResumeButton OnSelect false", "key Escape");
+		Assert.True(Showing("GUI-Panel-Pause"));
+		play.Run("click MainMenuButton", "frames 1", "click PlayButton", "frames 1", "send MainMenuButton OnSelect false", "frames 1");
+		Assert.IsType<SpecialMode>(tfMain.currentMode);
 	}
 
 	[Fact]

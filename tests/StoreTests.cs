@@ -78,6 +78,30 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void ReopenedTilesPacksAndRowsShowTheirPartsAgain()
+	{
+		Play play = Store("i Chest=5000");
+		play.Run("click StoreItemButton 2", "frames 70", "click StoreItemButton 2", "frames 70", "click StoreItemButton 2", "frames 70");
+		Assert.True(Tile(1).transform.Find("Unlock").gameObject.active);
+		play.Run("click GetCash", "frames 30", "click IAPListButton 5", "frames 60", "click IAPListButton 5", "frames 60", "click IAPListButton 5", "frames 60");
+		Assert.True(Engine.AllActive<IAPListButton>()[4].transform.Find("Buy").gameObject.active);
+		play.Start().Run("frames 5", "click AchievementsButton", "frames 2", "click AchievementListButton 3", "frames 40", "click AchievementListButton 3", "frames 40", "click AchievementListButton 3", "frames 40");
+		Assert.True(Engine.AllActive<AchievementListButton>()[2].transform.Find("Description").GetComponent<UILabel>().enabled);
+	}
+
+	[Fact]
+	public void SuckerFishAndStoreBackActWhenSelectedNotWhenDeselected()
+	{
+		Play play = Store("");
+		play.Run("click SuckerFishButton");
+		Assert.True(Within(play, 60, () => World.enabledBubbles.Count > 0));
+		Bubble bubble = World.enabledBubbles[0];
+		play.Run("send SuckerFishButton OnSelect false", "send StoreBackButton OnSelect false", "frames 1");
+		Assert.False(bubble.popped);
+		Assert.IsType<StoreMode>(tfMain.currentMode);
+	}
+
+	[Fact]
 	public void TooFewCoinsShowsThePromptWhoseNoClosesItAndYesOpensTheCoinShop()
 	{
 		GetCash.IAPOpen = false;
