@@ -55,7 +55,7 @@ public class SoundManager : MonoBehaviour {
 	/// volumes at the end of a fade in.
 	/// </summary>
 	private float iosFadeOffsetHack = 0f;
-	private bool setManually = false, fadingOut = false, fadingIn = false, fadeIsReady = false;
+	private bool setManually = false, fadingOut = false, fadingIn = false, fadeIsReady = false, fadedOut = false;
 	
 	/// <summary>
 	/// Sources are created here, before Start, because SetupSources and the focus callbacks need
@@ -199,6 +199,7 @@ public class SoundManager : MonoBehaviour {
 					prevMusicVolume = 0;
 				}
 				fadingIn = false;
+				fadedOut = false;
 				Application.runInBackground = false;
 			}
 		}
@@ -243,14 +244,15 @@ public class SoundManager : MonoBehaviour {
 	
 	void FadeAudioOnFocus(bool focus) {
 		if(!focus) {
-			// The targets come from saved prefs, read before the fade out overwrites them with
-			// lower values.
+			// The targets come from saved prefs, which keep the player's settings while the
+			// audio is faded out.
 			prevMusicVolume = GamePrefs.GetFloat(MusicVolumeKey, 0.7f);
 			prevSoundVolume = GamePrefs.GetFloat(SoundVolumeKey, 0.7f);
 			prevSoundMute = soundSource.mute;
 			prevMusicMute = musicSource.mute;
 			fadingOut = true;
 			fadingIn = false;
+			fadedOut = true;
 			FadeAllAudioOut();
 		} else if(focus) {
 			fadingOut = false;
@@ -466,7 +468,7 @@ public class SoundManager : MonoBehaviour {
 			musicMute.SetValue(true);
 		}
 		
-		// Every change is written to prefs, including each fade step.
+		// Every change is written to prefs, except while the audio is faded out.
 		SaveSoundSettings();
 	}
 	
@@ -527,6 +529,7 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	void SaveSoundSettings() {
+		if(fadedOut) return;
 		GamePrefs.SetFloat(SoundVolumeKey, soundSource.volume);
 		GamePrefs.SetFloat(MusicVolumeKey, musicSource.volume);
 		

@@ -208,6 +208,11 @@ public class ProgressTests
 		play.Run("send SoundManager OnApplicationFocus true", "frames 30");
 		Assert.False(sources[2].mute);
 		Assert.True(sources[1].mute);
+
+		play.Run("send SoundManager OnApplicationPause true", "frames 30", "send SoundManager OnApplicationQuit");
+		Assert.True(sources[2].mute);
+		Assert.Equal(0, GamePrefs.GetInt("SoundMute"));
+		Assert.True(GamePrefs.GetFloat("SoundVolume") > 0.5f);
 	}
 
 	[Fact]
