@@ -55,7 +55,7 @@ public class SoundManager : MonoBehaviour {
 	/// volumes at the end of a fade in.
 	/// </summary>
 	private float iosFadeOffsetHack = 0f;
-	private bool setManually = false, fadingOut = false, fadingIn = false, fadeIsReady = false;
+	private bool setManually = false, fadingOut = false, fadingIn = false, fadeIsReady = false, fadedOut = false;
 	
 	/// <summary>
 	/// Sources are created here, before Start, because SetupSources and the focus callbacks need
@@ -150,8 +150,8 @@ public class SoundManager : MonoBehaviour {
 			}
 				
 			// Below 0.1 both are forced to 0, which mutes them through SetSoundVolume and
-			// SetMusicVolume.
-			if(musicSource.volume <= 0.1f && soundSource.volume <= 0.1f) {
+			// SetMusicVolume; a source muted when the fade began counts as faded.
+			if((prevMusicMute || musicSource.volume <= 0.1f) && (prevSoundMute || soundSource.volume <= 0.1f)) {
 				if(!prevSoundMute) {
 					SetSoundVolume(0);
 					soundSlider.SetValue(0);
@@ -188,8 +188,8 @@ public class SoundManager : MonoBehaviour {
 				if(!prevSoundMute) {
 					SetSoundVolume(prevSoundVolume + iosFadeOffsetHack);
 					soundSlider.SetValue(prevSoundVolume + iosFadeOffsetHack);
-					// The saved targets are cleared after restoring, so a later fade in with no
-					// fade out stops at once.
+					// The saved targets are cleared after restoring, so a later focus with no
+					// fade out fades nothing in.
 					prevSoundVolume = 0;
 				}
 				
@@ -199,6 +199,7 @@ public class SoundManager : MonoBehaviour {
 					prevMusicVolume = 0;
 				}
 				fadingIn = false;
+				fadedOut = false;
 				Application.runInBackground = false;
 			}
 		}
@@ -243,18 +244,21 @@ public class SoundManager : MonoBehaviour {
 	
 	void FadeAudioOnFocus(bool focus) {
 		if(!focus) {
-			// The targets come from saved prefs, read before the fade out overwrites them with
-			// lower values.
+			// The targets come from saved prefs, which keep the player's settings while the
+			// audio is faded out.
 			prevMusicVolume = GamePrefs.GetFloat(MusicVolumeKey, 0.7f);
 			prevSoundVolume = GamePrefs.GetFloat(SoundVolumeKey, 0.7f);
 			prevSoundMute = soundSource.mute;
 			prevMusicMute = musicSource.mute;
 			fadingOut = true;
 			fadingIn = false;
+			fadedOut = true;
 			FadeAllAudioOut();
 		} else if(focus) {
 			fadingOut = false;
-			fadingIn = true;
+			// Only targets saved by a fade out are faded back to; they are zero before the first
+			// fade out and once restored.
+			fadingIn = prevMusicVolume > 0 && prevSoundVolume > 0;
 			FadeAllAudioIn();
 		} else {
             Application.runInBackground = false; // prevent background sound playback when paused
@@ -464,7 +468,7 @@ public class SoundManager : MonoBehaviour {
 			musicMute.SetValue(true);
 		}
 		
-		// Every change is written to prefs, including each fade step.
+		// Every change is written to prefs, except while the audio is faded out.
 		SaveSoundSettings();
 	}
 	
@@ -525,6 +529,7 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	void SaveSoundSettings() {
+		if(fadedOut) return;
 		GamePrefs.SetFloat(SoundVolumeKey, soundSource.volume);
 		GamePrefs.SetFloat(MusicVolumeKey, musicSource.volume);
 		
