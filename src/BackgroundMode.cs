@@ -74,7 +74,7 @@ public class BackgroundMode : Mode {
 			boat.Gtfo();
 		}
 		
-		for( int i = 0; i < world.enabledSharks.Count; i ++ ) {
+		for( int i = world.enabledSharks.Count - 1; i >= 0; i -- ) {
 			world.enabledSharks[i].Gtfo();
 		}
 		

@@ -142,10 +142,9 @@ public class NormalMode : Mode {
             }
         }
 
-        // Index 0 is always popped, as if each Pop takes the bubble out of enabledBubbles; the
-        // loop bound is read again after every pop.
+        // Pop leaves the bubble in enabledBubbles until its counter fades, so each index is popped.
         for (int bubbleI = 0; bubbleI < world.enabledBubbles.Count; bubbleI++) {
-            world.enabledBubbles[0].Pop(false);
+            world.enabledBubbles[bubbleI].Pop(false);
         }
         
         world.activeSchool.ChangeState(School.NORMAL);
@@ -162,7 +161,7 @@ public class NormalMode : Mode {
 			this.world.enabledBoats[i].Gtfo();
 		}
 
-		for (int i = 0; i < this.world.enabledSharks.Count; i++) {
+		for (int i = this.world.enabledSharks.Count - 1; i >= 0; i--) {
 			this.world.enabledSharks[i].Gtfo();
 		}
 
@@ -171,7 +170,7 @@ public class NormalMode : Mode {
         }
 
         for (int i = 0; i < this.world.enabledBubbles.Count; i++) {
-            this.world.enabledBubbles[0].Pop(false);
+            this.world.enabledBubbles[i].Pop(false);
         }
         
         world.activeSchool.speedEnabled = false;

@@ -227,6 +227,7 @@ public class School
 		dashTimeLeft -= delta;
 		if (dashTimeLeft < 0f)
 		{
+			demoDash = false;
 			if (speedFish != null)
 			{
 				speedFish.ChangeState(1);
@@ -377,6 +378,7 @@ public class School
 		if (this.speedEnabled && this.speedFish != null && this.speedFish.dashReady && !this.touchCircle.Contains(position))
 		{
 			this.speedFish.ChangeState(5);
+			dashTimeLeft = DASH_DURATION;
 			demoDash = true;
 			return true;
 		}

@@ -172,7 +172,7 @@ public class SpecialMode : Mode
 			world.enabledBoats[i].Gtfo();
 		}
 		
-		for( int i = 0; i < world.enabledSharks.Count; i++)
+		for( int i = world.enabledSharks.Count - 1; i >= 0; i--)
 		{
 			world.enabledSharks[i].Gtfo();
 		}
@@ -187,7 +187,7 @@ public class SpecialMode : Mode
 			world.enabledCoins[i].Kill();
 		}
 
-		for( int i = 0; i < world.enabledBubbles.Count; i++ )
+		for( int i = world.enabledBubbles.Count - 1; i >= 0; i-- )
 		{
 			if( world.enabledBubbles[i].hasCoin && world.enabledBubbles[i].popped )
 			{

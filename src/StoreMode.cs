@@ -115,7 +115,7 @@ public class StoreMode : Mode
 			world.enabledBoats[i].Gtfo();
 		}
 
-		for(int i = 0; i < world.enabledSharks.Count; i++)
+		for(int i = world.enabledSharks.Count - 1; i >= 0; i--)
 		{
 			world.enabledSharks[i].Gtfo();
 		}
@@ -132,9 +132,7 @@ public class StoreMode : Mode
 
 		for(int i = 0; i < world.enabledBubbles.Count; i++)
 		{
-			// Always pops index 0 while i advances. If Pop removes the bubble from the list, only
-			// about half of the bubbles are popped in one pass.
-			world.enabledBubbles[0].Pop(false);
+			world.enabledBubbles[i].Pop(false);
 		}
 
 		world.activeSchool.speedEnabled = false;
@@ -203,7 +201,7 @@ public class StoreMode : Mode
 			world.enabledBoats[i].Gtfo();
 		}
 
-		for(int i = 0; i < world.enabledSharks.Count; i++)
+		for(int i = world.enabledSharks.Count - 1; i >= 0; i--)
 		{
 			world.enabledSharks[i].Gtfo();
 		}

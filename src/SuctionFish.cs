@@ -160,7 +160,7 @@ public class SuctionFish : Fish
 			sucking = true;
 			OpenMouth();
 		}
-		else if(sucking)
+		else if(sucking || mouthOpen)
 		{
 			sucking = false;
 			CloseMouth();

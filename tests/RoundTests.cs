@@ -174,6 +174,20 @@ public class RoundTests
 		Assert.All(World(play).enabledBubbles, b => Assert.True(b.popped));
 	}
 
+	// Seed 1 ends with a popped coin bubble before a live one, seed 37 with a waiting shark before another.
+	[Fact]
+	public void GameOverPopsEveryBubbleAndSendsEverySharkAway()
+	{
+		foreach (string seed in new[] { "1", "37" })
+		{
+			Play play = new Play("--seed", seed);
+			play.Run("frames 30", "click PlayButton", "frames 10");
+			ToGameOver(play, "tap 400 240");
+			Assert.All(World(play).enabledBubbles, b => Assert.True(b.popped));
+			Assert.All(World(play).enabledSharks, s => Assert.Equal(Shark.GTFO_SPEED, s.maxSpeed));
+		}
+	}
+
 	[Fact]
 	public void RetryStartsANewRoundAndMainMenuOrEscapeLeavesIt()
 	{

@@ -193,6 +193,41 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void ThePearlDemoDashLastsAndLeavesTheNextRoundsDashWhole()
+	{
+		Play play = Store("i SpeedLevel=1;i Perk1=1");
+		play.Run("click StoreItemButton 12"); // the pearl's demo
+		School school = World.activeSchool;
+		Assert.True(Within(play, 300, () => school.speedFish != null && school.speedFish.state == Fish.DASH));
+		play.Run("frames 10");
+		Assert.Equal(Fish.DASH, school.speedFish.state);
+		Assert.True(school.maxSpeed > 200);
+		Assert.True(Within(play, 60, () => school.speedFish.state != Fish.DASH));
+		play.Run("click StorePlayButton", "frames 60", "tap 400 200", "frames 20");
+		Assert.True(Within(play, 300, () => school.speedFish.dashReady));
+		DoubleTap(play, new Vector2(750f, 350f));
+		play.Run("frames 30");
+		Assert.Equal(Fish.DASH, school.state);
+	}
+
+	[Fact]
+	public void TheSuckerLoopStopsOnceNoBubbleIsSucked()
+	{
+		Play play = Store("i SuckerLevel=1;i Perk1=2", "--seed", "7");
+		play.Run("click StorePlayButton", "frames 60", "tap 400 200", "frames 20");
+		// The school swept from side to side, so bubbles pass in and out of the suction radius.
+		int quiet = 0, sucked = 0;
+		for (int i = 0; i < 400; i++)
+		{
+			play.Run(i % 30 > 0 ? "frames 1" : i % 60 > 0 ? "tap 700 300" : "tap 100 100");
+			quiet = World.enabledBubbles.Any(b => b.suctionApplied && b.state != Bubble.POP) ? 0 : quiet + 1;
+			sucked += quiet == 0 ? 1 : 0;
+			Assert.False(quiet > 30 && play.host.mainCamera.GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip.name == "SFX-Sucking-Air-Loop"));
+		}
+		Assert.True(sucked > 0);
+	}
+
+	[Fact]
 	public void FishPriceRisesWithEachFishBoughtAndOwnedFishAreNotSold()
 	{
 		new Play();
