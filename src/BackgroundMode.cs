@@ -29,6 +29,8 @@ public class BackgroundMode : Mode {
 		
 	public override void Open() {
 		world.time = 0;
+		nextSpawnTime = MINIMUM_SPAWN_TIME;
+		nextBubbleTime = 0f;
 				
 		// Tops the school up to twenty fish; with twenty or more it removes fish until exactly
 		// twenty remain.

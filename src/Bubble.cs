@@ -308,8 +308,7 @@ public class Bubble : MovingObject {
 		float movementSpeed = maxSpeed;
 		
 		if( suctionApplied ) {
-			// Suction lets the bubble go 50 faster, but line 810 still rescales to maxSpeed when
-			// that larger cap is exceeded.
+			// Suction lets the bubble go 50 faster.
 			movementSpeed += 50f;
 		}
 		
@@ -322,7 +321,7 @@ public class Bubble : MovingObject {
 		
 		if(velocity.magnitude > movementSpeed) {
 			velocity.Normalize();
-			velocity *= maxSpeed;
+			velocity *= movementSpeed;
 		}
 		position += (velocity * delta);
 		

@@ -394,7 +394,7 @@ public class Crab : MovingObject {
 			// Claps keep running while waiting, at random gaps up to 2 seconds.
 			if (timeWaiting > nextClapTime) {
 				this.nextClapTime = timeWaiting + Random.Range(0, 2.0f);
-				if (!doubleAttack) {
+				if (state == WAIT) {
 					if (Random.Range(0, 2) == 0) {
 						this.crabAnim.Play("WaitLeftClap");
 					} else {

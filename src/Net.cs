@@ -505,7 +505,7 @@ public class Net : MovingObject
 				}
 				if (this.ropePeriod > 2f)
 				{
-					this.ropeDensity -= 2f * delta;
+					this.ropePeriod -= 2f * delta;
 				}
 				// The committed int density is checked, but the float ropeDensity is what gets
 				// changed; it is floored at 6.

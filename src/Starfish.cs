@@ -183,9 +183,9 @@ public class Starfish : MovingObject
 
 		maxSpeed = r * (StarfishControl.maxSpeedWeight1);
 		n += Mathf.Deg2Rad * (angleWeight * delta);
-		if (n > 360)
+		if (n > 2 * Mathf.PI)
 		{
-			n -= 360;
+			n -= 2 * Mathf.PI;
 		}
 
 		float circleX = tX + r * Mathf.Cos (n);
