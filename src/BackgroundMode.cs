@@ -29,6 +29,8 @@ public class BackgroundMode : Mode {
 		
 	public override void Open() {
 		world.time = 0;
+		nextSpawnTime = MINIMUM_SPAWN_TIME;
+		nextBubbleTime = 0f;
 				
 		// Tops the school up to twenty fish; with twenty or more it removes fish until exactly
 		// twenty remain.
@@ -74,7 +76,7 @@ public class BackgroundMode : Mode {
 			boat.Gtfo();
 		}
 		
-		for( int i = 0; i < world.enabledSharks.Count; i ++ ) {
+		for( int i = world.enabledSharks.Count - 1; i >= 0; i -- ) {
 			world.enabledSharks[i].Gtfo();
 		}
 		
