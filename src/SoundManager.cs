@@ -188,8 +188,8 @@ public class SoundManager : MonoBehaviour {
 				if(!prevSoundMute) {
 					SetSoundVolume(prevSoundVolume + iosFadeOffsetHack);
 					soundSlider.SetValue(prevSoundVolume + iosFadeOffsetHack);
-					// The saved targets are cleared after restoring, so a later focus with no
-					// fade out fades nothing in.
+					// The saved targets are cleared after restoring, so a later fade in with no
+					// fade out stops at once.
 					prevSoundVolume = 0;
 				}
 				
@@ -256,9 +256,8 @@ public class SoundManager : MonoBehaviour {
 			FadeAllAudioOut();
 		} else if(focus) {
 			fadingOut = false;
-			// Only targets saved by a fade out are faded back to; they are zero before the first
-			// fade out and once restored.
-			fadingIn = prevMusicVolume > 0 && prevSoundVolume > 0;
+			// Only a fade out's saved targets are faded back to.
+			fadingIn = fadedOut;
 			FadeAllAudioIn();
 		} else {
             Application.runInBackground = false; // prevent background sound playback when paused
