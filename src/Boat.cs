@@ -20,7 +20,7 @@ public class Boat : MovingObject {
 	public const int DRAGGING_NET = 5;
 	public const int NET_DESTROYED = 6;
 	// No boat sinks, so SINKING is a state no boat takes and every boat stays subject to out-of-bounds removal.
-	public const int SLIDE_RAISE = TO_WAYPOINT, ACTIVE = TO_WAYPOINT, SINKING = 7;
+	public const int SINKING = 7;
 	public const float SPEED = 200f;
 	public const int WIDTH = 180;
 	public const int HEIGHT = 50;

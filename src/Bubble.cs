@@ -9,7 +9,6 @@ public class Bubble : MovingObject {
 	/// A state of POP keeps the bubble moving until its pop animation ends.
 	/// </summary>
 	public const int POP = 3; // if state is pop it's *going* to pop
-	public const int PURSUE_FISH = FISH;
 	const int MAX_COINS = 4;
 	const float DECEL_RATE = 8f;
 	

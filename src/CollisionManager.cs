@@ -84,7 +84,7 @@ public class CollisionManager {
 	public Net TouchInNet(Vector2 touchPosition) {
 		for (int i = 0; i < world.enabledNets.Count; i++) {
 			Net net = world.enabledNets[i];
-			if (net.state != Net.BRING_ABOARD) {
+			if (net.state != Net.CLOSING) {
 				if (net.collisionArea.Contains(touchPosition)) {
 					return net;
 				}

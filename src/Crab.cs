@@ -13,7 +13,6 @@ public class Crab : MovingObject {
 	public const int CLAWS_DOWN = SETTLE + 1;
 	public const int HAPPY = CLAWS_DOWN + 1;
 	public const int STATE_COUNT = HAPPY + 1;
-	public const int SPAWN_BELOW = WALK, ACTIVE_STATE = WALK;
 
 	/// <summary>
 	/// Only the y offset is used; the catching circle sits 25 above the crab's position.
@@ -110,7 +109,7 @@ public class Crab : MovingObject {
 		if ((!hasEaten) && (!starfished)) {
 			if (state == ATTACK) {
 				StatisticsTracker.FishLostToCrab();
-				fish.ChangeState(Fish.SHARKKILL);
+				fish.ChangeState(Fish.EATEN);
 			}
 			fishCaught++;
 			fishEaten++;

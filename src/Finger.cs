@@ -10,7 +10,6 @@ public class Finger : MovingObject {
 	public const int TAPPING = STRAIGHT + 1;
 	public const int DOUBLE_TAP = TAPPING + 1;
 	public const int STATE_COUNT = DOUBLE_TAP + 1;
-	public const int SINGLE = TAPPING, DOUBLE = DOUBLE_TAP, TAP = DOUBLE_TAP;
 	public const int MAX_SPEED = 100;
 	public const int MAX_ACCELERATION = 600;
 
@@ -85,7 +84,7 @@ public class Finger : MovingObject {
 			} else if (state == DOUBLE_TAP) {
 				// The double-tap hint returns a speeding school to default before playing.
 				if (world.activeSchool.speedEnabled) {
-					world.activeSchool.ChangeState(School.DEFAULT);
+					world.activeSchool.ChangeState(Fish.DASH);
 				}
 				animSprite.Play ("DoubleTap");
 				animSprite.animationCompleteDelegate = new tk2dAnimatedSprite.AnimationCompleteDelegate(this.FinishedDoubleTap);

@@ -18,7 +18,6 @@ public class Fish : MovingObject
 	public const int PIRANHA_FISH = 4;
 	public const int RAINBOW_FISH = 5;
 	public const int PUFFER_FISH = 6;
-	public const int BUSHEL = NORMAL_FISH, SPEED_TYPE = SPEED_FISH, SUCKER_TYPE = SUCTION_FISH, MITOSIS_TYPE = MITOSIS_FISH, PIRANHA_TYPE = PIRANHA_FISH, RAINBOW_TYPE = RAINBOW_FISH, PUFFER_TYPE = PUFFER_FISH;
 	
 	protected const int INVINCIBLE_LIMIT = 4;
 
@@ -143,10 +142,6 @@ public class Fish : MovingObject
 	public const int FALL = 6;
 	public const int EATEN = 7;
 	public const int GTFO = 8; // leave the screen through the net
-	public const int FOLLOW_BUBBLE = SCATTER, SHARKKILL = EATEN, EATEN_STATE = EATEN, ENDED_TRIP_STATE = GTFO;
-	protected const int idle = IDLE, flocking = FLOCK, scatter = SCATTER, caught = CAUGHT, dashing = DASH, falling = FALL, eaten = EATEN, gtfoState = GTFO;
-	// Nothing else enters a closing-mouth state; a caught sucker closes its mouth, as the other specials stop in CAUGHT.
-	protected const int CLOSING_MOUTH_STATE = CAUGHT;
 	protected const float OFF_SCREEN = -200f;
 	/* End Fish constants */
 	/* End Constants */

@@ -64,7 +64,7 @@ public class Net : MovingObject
 	public const int DESTROYED = 7;
 	
 	// No net burns, so BURNED is a state no net takes.
-	public const int AT_SPOT_ONE_BEFORE = DROPPING, AT_SPOT_TWO_BEFORE = RAISING, BRING_ABOARD = CLOSING, OVERLOADED = DESTROYED, BURNED = 8;
+	public const int BURNED = 8;
 
 	
 	

@@ -147,7 +147,7 @@ public class NormalMode : Mode {
             world.enabledBubbles[bubbleI].Pop(false);
         }
         
-        world.activeSchool.ChangeState(School.NORMAL);
+        world.activeSchool.ChangeState(Fish.FLOCK);
                 
         AchievementManager.Reset();
         world.activeSchool.speedEnabled = true;
@@ -184,7 +184,7 @@ public class NormalMode : Mode {
         {
             // With a 3 second cooldown, a dash at time 10 blocks the next until after 13.
             this.dashReadyTime = this.world.time + DASH_COOLDOWN_DURATION;
-            world.activeSchool.ChangeState(School.CHARGE);
+            world.activeSchool.ChangeState(Fish.DASH);
         }
     }
 
@@ -296,7 +296,7 @@ public class NormalMode : Mode {
         for (int i = 0; i < count; i++) {
             float temp = UnityEngine.Random.Range(-15, 15);
             goingRight = (1 == UnityEngine.Random.Range(0, 2)); 
-            world.DeployShark(goingRight, GetSpawnSpeed(), School.BOAT_DIVE, y + temp);
+            world.DeployShark(goingRight, GetSpawnSpeed(), Shark.ATTACK_SECTION, y + temp);
             y += spacing;
         }
     }
@@ -313,7 +313,7 @@ public class NormalMode : Mode {
         for (int i = 0; i < count; i++) {
             float temp = UnityEngine.Random.Range(-15, 15);
             goingUp = (1 == UnityEngine.Random.Range(0, 2)); 
-            world.DeployBoat(goingUp, x + temp, GetSpawnSpeed(), Boat.SLIDE_RAISE);
+            world.DeployBoat(goingUp, x + temp, GetSpawnSpeed(), Boat.TO_WAYPOINT);
             x += spacing;
         }
     }
@@ -330,7 +330,7 @@ public class NormalMode : Mode {
         for (int i = 0; i < count; i++) {
             float temp = UnityEngine.Random.Range(-15, 15);
             goingUp = (1 == UnityEngine.Random.Range(0, 2)); 
-            world.DeployCrab(goingUp, x + temp, GetSpawnSpeed(), Crab.SPAWN_BELOW);
+            world.DeployCrab(goingUp, x + temp, GetSpawnSpeed(), Crab.WALK);
             x += spacing;
         }
     }
@@ -428,22 +428,22 @@ public class NormalMode : Mode {
         }
 
         // Lets a dash run out rather than having a tap cut it short.
-        if (world.activeSchool.state != School.CHARGE)
+        if (world.activeSchool.state != Fish.DASH)
         {
-		    world.activeSchool.ChangeState(School.NORMAL);
+		    world.activeSchool.ChangeState(Fish.FLOCK);
         }
 	}
 
     private void SpawnBoat() {
         float x = (UnityEngine.Random.Range(TARGET_PADDING, 800 - TARGET_PADDING));
 		bool goingUp = (0 == UnityEngine.Random.Range(0, 2));
-		world.DeployBoat(goingUp, x, GetSpawnSpeed(), Boat.SLIDE_RAISE);
+		world.DeployBoat(goingUp, x, GetSpawnSpeed(), Boat.TO_WAYPOINT);
     }
 
     private void SpawnCrab() {
         float x = (UnityEngine.Random.Range(TARGET_PADDING, 800 - TARGET_PADDING));
         bool goingUp = (0 == UnityEngine.Random.Range(0, 2));
-        world.DeployCrab(goingUp, x, GetSpawnSpeed(), Crab.SPAWN_BELOW);
+        world.DeployCrab(goingUp, x, GetSpawnSpeed(), Crab.WALK);
     }
 
     private void SpawnFishAtBubble(Bubble bubble) {
@@ -451,7 +451,7 @@ public class NormalMode : Mode {
         int spawnCount = BUBBLE_FISH_LIMIT;
 
         for (int i = 0; i < spawnCount; i ++) {
-            world.DeployFish(bubble.position.x, bubble.position.y, Fish.FOLLOW_BUBBLE);
+            world.DeployFish(bubble.position.x, bubble.position.y, Fish.SCATTER);
         }
     }
 
@@ -459,7 +459,7 @@ public class NormalMode : Mode {
         float x = UnityEngine.Random.Range(Bubble.DIAMETER, 800 - Bubble.DIAMETER );
         // Starts below the visible area, between one diameter and BUBBLE_SPAWN_DEPTH down.
         float y = -UnityEngine.Random.Range(Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
-        world.DeployBubble(Bubble.PURSUE_FISH, GetBubbleSpeed(), (int)x, (int)y);
+        world.DeployBubble(Bubble.FISH, GetBubbleSpeed(), (int)x, (int)y);
 
     }
 
@@ -501,10 +501,10 @@ public class NormalMode : Mode {
 
             // touchCount goes 1 → single hint, then 2 → double hint and reset to 0.
             if(touchCount < 2) {
-                world.DeployFinger(Finger.SINGLE, x, y);
+                world.DeployFinger(Finger.TAPPING, x, y);
             }
             else {
-                world.DeployFinger(Finger.DOUBLE, x, y);
+                world.DeployFinger(Finger.DOUBLE_TAP, x, y);
                 touchCount = 0;
             }
 

@@ -33,7 +33,6 @@ public class PiranhaFish : Fish
     public const int ATTACK = 100;
     public const int FRENZY = 101;
     public const int RETURN = 102;
-    public const int PRIEST = PIRANHA_FISH, SPAWN = IDLE, CHARGE = DASH, DROWN = FALL;
 
     #endregion
 
@@ -73,7 +72,7 @@ public class PiranhaFish : Fish
         scatterTime = 0.0f;
         numCohesionFish = 0;
 
-        type = PRIEST;
+        type = PIRANHA_FISH;
         level = GetLevel();
 
         timeSinceAttack = 0;
@@ -173,7 +172,7 @@ public class PiranhaFish : Fish
             animSprite.Play("bite");
             animSprite.animationCompleteDelegate = FinishedBiting;
         }
-        else if (biteCount == 2 && targetNet.state != Net.OVERLOADED) {
+        else if (biteCount == 2 && targetNet.state != Net.DESTROYED) {
             targetNet.Destroy();
         }
 
@@ -345,8 +344,8 @@ public class PiranhaFish : Fish
             
         // Above the 390 water line any piranha not attacking, caught, eaten or drowning begins to
         // drown.
-        if (state != ATTACK && state != CAUGHT && state != EATEN && state != DROWN && position.y > 390) {
-            ChangeState(DROWN);
+        if (state != ATTACK && state != CAUGHT && state != EATEN && state != FALL && position.y > 390) {
+            ChangeState(FALL);
         }
 
         switch (this.state) {
@@ -359,7 +358,7 @@ public class PiranhaFish : Fish
             case RETURN:
                 acceleration = Return();
                 break;
-            case DROWN:
+            case FALL:
                 acceleration = Fall();
                 break;
             case FLOCK:
@@ -368,10 +367,10 @@ public class PiranhaFish : Fish
             case CAUGHT:
                 acceleration = Caught(delta);
                 break;
-            case SPAWN:
+            case IDLE:
                 acceleration = Idle(delta);
                 break;
-            case CHARGE:
+            case DASH:
                 acceleration = Dash();
                 break;
             case SCATTER:
@@ -390,7 +389,7 @@ public class PiranhaFish : Fish
                 break;
         }
         // Only boundary repulse if not being eaten
-        if (state != CAUGHT && state != DROWN && state != EATEN && state != GTFO) {
+        if (state != CAUGHT && state != FALL && state != EATEN && state != GTFO) {
             acceleration += (BoundaryRepulsion() * 10);
         }
 

@@ -10,7 +10,6 @@ public class ProtesterBoat : Boat
 
     private const int GTFO_MAX_SPEED = 300;
 
-    private const int idle = IDLE, approachingWaypoint = TO_WAYPOINT, waiting = WAITING;
 
     public bool active;
 
@@ -32,7 +31,7 @@ public class ProtesterBoat : Boat
 
         maxAccel = 600f;
         speed = 0;
-        state = idle;
+        state = IDLE;
         active = false;
     }
 
@@ -54,7 +53,7 @@ public class ProtesterBoat : Boat
         target.Set(400f, 390f);
         maxSpeed = 100;
         active = true;
-        state = approachingWaypoint;
+        state = TO_WAYPOINT;
     }
 
     public virtual void Gtfo()
@@ -65,7 +64,7 @@ public class ProtesterBoat : Boat
         timeWaiting = maxWaitTime;
         target.Set(900f, 390f);
         maxSpeed = GTFO_MAX_SPEED;
-        ChangeState(approachingWaypoint);
+        ChangeState(TO_WAYPOINT);
     }
 
     protected override void ToWayPoint()
@@ -84,7 +83,7 @@ public class ProtesterBoat : Boat
                 {
                     velocity.Set(0f, 0f);
                     acceleration.Set(0f, 0f);
-                    ChangeState(waiting);
+                    ChangeState(WAITING);
                 }
             }
             else
@@ -107,7 +106,7 @@ public class ProtesterBoat : Boat
         if (timeWaiting > maxWaitTime)
         {
             target.Set(900f, 390f);
-            ChangeState(approachingWaypoint);
+            ChangeState(TO_WAYPOINT);
         }
     }
 }

@@ -60,7 +60,7 @@ public class PufferFish : Fish
 		timeAdjust = 0f;
 		wanderAngle = 0f;
 		position.Set(-200f, -200f);
-		state = idle;
+		state = IDLE;
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0f;
 		numCohesionFish = 0;
@@ -72,7 +72,7 @@ public class PufferFish : Fish
 		upsidedown = false;
 		deflating = false;
 		timeInflated = 0f;
-		nextState = flocking;
+		nextState = FLOCK;
 		angleAdjust = 0f;
 		arrivalSpeed = 0f;
 		timeSinceInflated = 0f;
@@ -139,7 +139,7 @@ public class PufferFish : Fish
 	
 	public override void Drain()
 	{
-		ChangeState(idle);
+		ChangeState(IDLE);
 
 		// Tint is 173/255 red and 160/255 green; UpdateDefence raises it back to white to mark the
 		// cooldown.
@@ -177,13 +177,13 @@ public class PufferFish : Fish
 		}
 
 		// State is set directly because ChangeState would only queue it while inflated.
-		state = gtfoState;
+		state = GTFO;
 		base.Gtfo();
 	}
 
 	public void Inflate()
 	{			
-		if (!inflated && state != gtfoState)
+		if (!inflated && state != GTFO)
 		{			
 			acceleration.Set(0f, 0f);
 			velocity.Set(0f, 0f);
@@ -242,8 +242,8 @@ public class PufferFish : Fish
 			animSprite.animationCompleteDelegate = FinishedBarrelRoll;
 		}
 
-		// A fish that has started leaving keeps gtfoState rather than taking the queued state.
-		if (state != gtfoState)
+		// A fish that has started leaving keeps GTFO rather than taking the queued state.
+		if (state != GTFO)
 		{
 			ChangeState(nextState);
 		}
@@ -356,11 +356,11 @@ public class PufferFish : Fish
 		UpdateDefence(delta);
 
 		// Any fish above y 390 falls, except one already falling, caught, eaten or puffed up.
-		if ((state != PUFFED_UP) && (state != caught) && (state != falling) && (state != eaten))
+		if ((state != PUFFED_UP) && (state != CAUGHT) && (state != FALL) && (state != EATEN))
 		{
 			if (position.y > 390f)
 			{
-				ChangeState(falling);
+				ChangeState(FALL);
 			}
 		}
 		
@@ -369,28 +369,28 @@ public class PufferFish : Fish
 		case PUFFED_UP:
 			acceleration = PuffedUp(delta);
 			break;
-		case falling:
+		case FALL:
 			acceleration = Fall();
 			break;
-		case flocking:
+		case FLOCK:
 			acceleration = Flock();
 			break;
-		case caught:
+		case CAUGHT:
 			acceleration = Caught(delta);
 			break;
-		case idle:
+		case IDLE:
 			acceleration = Idle(delta);
 			break;
-		case dashing:
+		case DASH:
 			acceleration = Dash();
 			break;
-		case scatter:
+		case SCATTER:
 			acceleration = Scatter(delta) * 0.2f;
 			break;
-		case eaten:
+		case EATEN:
 			acceleration = Eaten(delta);
 			break;
-		case gtfoState:
+		case GTFO:
 			acceleration = Seek(gtfoTarget);
 			if (position.x < -50f)
 			{
@@ -399,7 +399,7 @@ public class PufferFish : Fish
 			break;
 		}
 
-		if ((state != caught) && (state != falling) && (state != eaten) && (state != gtfoState))
+		if ((state != CAUGHT) && (state != FALL) && (state != EATEN) && (state != GTFO))
 		{
 			acceleration += BoundaryRepulsion() * 10f;
 		}
@@ -439,7 +439,7 @@ public class PufferFish : Fish
 			velocity *= effectiveMaxSpeed;       
 		}
 		
-		if (state != eaten)
+		if (state != EATEN)
 		{
 			position += velocity * delta;      
 			if (inflated)
@@ -502,7 +502,7 @@ public class PufferFish : Fish
 
 	public override void InstaCooldown()
 	{
-		if (!inflated && !school.inflateReady && (state != eaten))
+		if (!inflated && !school.inflateReady && (state != EATEN))
 		{
 			base.InstaCooldown();
 

@@ -100,7 +100,7 @@ public class RainbowFish : Fish
 		timeAdjust = 0f;
 		wanderAngle = 0f;
 		position.Set(-200f, -200f);
-		state = idle;
+		state = IDLE;
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0f;
 		numCohesionFish = 0;
@@ -311,7 +311,7 @@ public class RainbowFish : Fish
 		{
 			beamCooldown += delta;
 			// The cooldown counts only while no beam is active and starts from zero when one ends.
-			if ((beamCooldown > BEAM_COOLDOWN_TIME) && (state != eaten) && (school != null) && !school.beamReady)
+			if ((beamCooldown > BEAM_COOLDOWN_TIME) && (state != EATEN) && (school != null) && !school.beamReady)
 			{
 				school.beamReady = true;
 			}
@@ -330,7 +330,7 @@ public class RainbowFish : Fish
 
 	public override void InstaCooldown()
 	{
-		if (!beamActive && !school.beamReady && (state != eaten))
+		if (!beamActive && !school.beamReady && (state != EATEN))
 		{
 			StatisticsTracker.pearlEffectiveUse++;
 			base.InstaCooldown();

@@ -11,8 +11,6 @@ public class School
 	private static readonly float DASH_MIN_SPEED_FACTOR = 1.2f;
 	
 	private float dashTimeLeft;
-	// School states are the fish states its fish take; BOAT_DIVE is the shark state that dives at the school.
-	public const int NORMAL = Fish.FLOCK, SCHOOL_GO = Fish.FLOCK, SKITTISH_STATE = Fish.SCATTER, CHARGE = Fish.DASH, DEFAULT = Fish.DASH, BOAT_DIVE = Shark.ATTACK_SECTION;
 	
 	public int state;
 	

@@ -18,7 +18,7 @@ public class Shark : MovingObject
 	public const int AVOID = 6;
 	
 	// No shark state kills all, so KILLALL is one no shark takes and every shark stays subject to out-of-bounds removal.
-	public const int STALKER = ATTACK_FISH, KILLALL = 7;
+	public const int KILLALL = 7;
 	
 	/// <summary>
 	/// Equals the highest state value (AVOID), not the number of states.

@@ -224,11 +224,11 @@ public class StoreMode : Mode
 	public void LaunchSpeedFish()
 	{
 		ClearStore();
-		LaunchSpecialFish(Fish.SPEED_TYPE);
+		LaunchSpecialFish(Fish.SPEED_FISH);
 
 		for(int i = 0; i < world.enabledFish.Count; i++)
 		{
-			if(world.enabledFish[i].type == Fish.SPEED_TYPE)
+			if(world.enabledFish[i].type == Fish.SPEED_FISH)
 			{
 				previewFish = world.enabledFish[i];
 				// Setting i to Count ends the loop at the first match. previewFish is then used
@@ -239,8 +239,8 @@ public class StoreMode : Mode
 		}
 
 		previewFish.SetBoundries(LEFT_BOUNDRY, 800);
-		world.activeSchool.ChangeState(School.SCHOOL_GO);
-		state = Fish.SPEED_TYPE;
+		world.activeSchool.ChangeState(Fish.FLOCK);
+		state = Fish.SPEED_FISH;
 
 		// Starts at 5 against NEXT_TOUCH_TIME 7, so the first tap hint appears after about 2
 		// seconds.
@@ -250,11 +250,11 @@ public class StoreMode : Mode
 	public void LaunchSuckerFish()
 	{
 		ClearStore();
-		LaunchSpecialFish(Fish.SUCKER_TYPE);
+		LaunchSpecialFish(Fish.SUCTION_FISH);
 
 		for(int i = 0; i < world.enabledFish.Count; i++)
 		{
-			if(world.enabledFish[i].type == Fish.SUCKER_TYPE)
+			if(world.enabledFish[i].type == Fish.SUCTION_FISH)
 			{
 				previewFish = world.enabledFish[i];
 				i = world.enabledFish.Count;
@@ -262,8 +262,8 @@ public class StoreMode : Mode
 		}
 
 		previewFish.SetBoundries(LEFT_BOUNDRY, 800);
-		world.activeSchool.ChangeState(School.SCHOOL_GO);
-		state = Fish.SUCKER_TYPE;
+		world.activeSchool.ChangeState(Fish.FLOCK);
+		state = Fish.SUCTION_FISH;
 
 		// Two starter bubbles placed just above the water line, one at x 700 and one at x 400, so
 		// there is something to suck before the timed bubbles arrive.
@@ -274,11 +274,11 @@ public class StoreMode : Mode
 	public void LaunchMitosisFish()
 	{
 		ClearStore();
-		LaunchSpecialFish(Fish.MITOSIS_TYPE);
+		LaunchSpecialFish(Fish.MITOSIS_FISH);
 
 		for(int i = 0; i < world.enabledFish.Count; i++)
 		{
-			if(world.enabledFish[i].type == Fish.MITOSIS_TYPE)
+			if(world.enabledFish[i].type == Fish.MITOSIS_FISH)
 			{
 				previewFish = world.enabledFish[i];
 				i = world.enabledFish.Count;
@@ -286,8 +286,8 @@ public class StoreMode : Mode
 		}
 
 		previewFish.SetBoundries(LEFT_BOUNDRY + 50, 800);
-		world.activeSchool.ChangeState(School.SCHOOL_GO);
-		state = Fish.MITOSIS_TYPE;
+		world.activeSchool.ChangeState(Fish.FLOCK);
+		state = Fish.MITOSIS_FISH;
 	}
 
 	public void LaunchPiranhaFish()
@@ -295,11 +295,11 @@ public class StoreMode : Mode
 		// Set before ClearStore so the first net watched is spot one, because 1 is odd.
 		netCount = 1;
 		ClearStore();
-		LaunchSpecialFish(Fish.PIRANHA_TYPE);
+		LaunchSpecialFish(Fish.PIRANHA_FISH);
 
 		for(int i = 0; i < world.enabledFish.Count; i++)
 		{
-			if(world.enabledFish[i].type == Fish.PIRANHA_TYPE)
+			if(world.enabledFish[i].type == Fish.PIRANHA_FISH)
 			{
 				previewFish = world.enabledFish[i];
 				i = world.enabledFish.Count;
@@ -307,18 +307,18 @@ public class StoreMode : Mode
 		}
 
 		previewFish.SetBoundries(LEFT_BOUNDRY, RIGHT_BOUNDRY);
-		world.activeSchool.ChangeState(School.SCHOOL_GO);
-		state = Fish.PIRANHA_TYPE;
+		world.activeSchool.ChangeState(Fish.FLOCK);
+		state = Fish.PIRANHA_FISH;
 	}
 
 	public void LaunchPufferFish()
 	{
 		ClearStore();
-		LaunchSpecialFish(Fish.PUFFER_TYPE);
+		LaunchSpecialFish(Fish.PUFFER_FISH);
 
 		for(int i = 0; i < world.enabledFish.Count; i++)
 		{
-			if(world.enabledFish[i].type == Fish.PUFFER_TYPE)
+			if(world.enabledFish[i].type == Fish.PUFFER_FISH)
 			{
 				previewFish = world.enabledFish[i];
 				i = world.enabledFish.Count;
@@ -326,8 +326,8 @@ public class StoreMode : Mode
 		}
 
 		previewFish.SetBoundries(LEFT_BOUNDRY, RIGHT_BOUNDRY);
-		world.activeSchool.ChangeState(School.SCHOOL_GO);
-		state = Fish.PUFFER_TYPE;
+		world.activeSchool.ChangeState(Fish.FLOCK);
+		state = Fish.PUFFER_FISH;
 
 		// Five plain fish dropped from above at x 500 to give the puffer a school to protect.
 		for(int i = 0; i < 5; i++)
@@ -339,11 +339,11 @@ public class StoreMode : Mode
 	public void LaunchRainbowFish()
 	{
 		ClearStore();
-		LaunchSpecialFish(Fish.RAINBOW_TYPE);
+		LaunchSpecialFish(Fish.RAINBOW_FISH);
 
 		for(int i = 0; i < world.enabledFish.Count; i++)
 		{
-			if(world.enabledFish[i].type == Fish.RAINBOW_TYPE)
+			if(world.enabledFish[i].type == Fish.RAINBOW_FISH)
 			{
 				previewFish = world.enabledFish[i];
 				i = world.enabledFish.Count;
@@ -351,8 +351,8 @@ public class StoreMode : Mode
 		}
 
 		previewFish.SetBoundries(LEFT_BOUNDRY, 800);
-		world.activeSchool.ChangeState(School.SCHOOL_GO);
-		state = Fish.RAINBOW_TYPE;
+		world.activeSchool.ChangeState(Fish.FLOCK);
+		state = Fish.RAINBOW_FISH;
 		specialCount = 0;
 		timeSinceLastTarget = 0;
 		timeSinceBeam = 4;
@@ -397,7 +397,7 @@ public class StoreMode : Mode
 		state = 1002;
 		timeSinceFishDrop = 3;
 
-		world.activeSchool.ChangeState(School.SKITTISH_STATE);
+		world.activeSchool.ChangeState(Fish.SCATTER);
 	}
 
 	public void LaunchSquid()
@@ -437,12 +437,12 @@ public class StoreMode : Mode
 		// Negative start means the specials fire after 4 seconds instead of 1, since the timer
 		// must climb from -3 past 1.
 		timeSincePearl = -3;
-		LaunchSpecialFish(Fish.SPEED_TYPE);
-		LaunchSpecialFish(Fish.PUFFER_TYPE);
-		LaunchSpecialFish(Fish.MITOSIS_TYPE);
+		LaunchSpecialFish(Fish.SPEED_FISH);
+		LaunchSpecialFish(Fish.PUFFER_FISH);
+		LaunchSpecialFish(Fish.MITOSIS_FISH);
 		state = 1005;
 		// Can be null if no speed fish was deployed. PearlTutorial reads its position every frame.
-		previewFish = GetFish(Fish.SPEED_TYPE);
+		previewFish = GetFish(Fish.SPEED_FISH);
 		world.target.Set(200f, 195f);
 		foreach(Fish fish in world.enabledFish)
 		{
@@ -463,20 +463,20 @@ public class StoreMode : Mode
 
 	void DeployEnemyWave()
 	{
-		world.DeployShark(true, 240f, Shark.STALKER, 100);
-		world.DeployShark(true, 240f, Shark.STALKER, 300);
+		world.DeployShark(true, 240f, Shark.ATTACK_FISH, 100);
+		world.DeployShark(true, 240f, Shark.ATTACK_FISH, 300);
 		DeployBoatWave(150);
-		world.DeployCrab(false, 100, 200f, Crab.ACTIVE_STATE);
-		world.DeployCrab(true, RIGHT_BOUNDRY - 100, 200f, Crab.ACTIVE_STATE);
-		world.DeployCrab(false, 700, 200f, Crab.ACTIVE_STATE);
+		world.DeployCrab(false, 100, 200f, Crab.WALK);
+		world.DeployCrab(true, RIGHT_BOUNDRY - 100, 200f, Crab.WALK);
+		world.DeployCrab(false, 700, 200f, Crab.WALK);
 		timeSinceEnemyDeploy = 0;
 	}
 
 	void DeployBoatWave(float speed)
 	{
-		world.DeployBoat(true, 200, speed, Boat.ACTIVE);
-		world.DeployBoat(false, 400, speed, Boat.ACTIVE);
-		world.DeployBoat(true, 600, speed, Boat.ACTIVE);
+		world.DeployBoat(true, 200, speed, Boat.TO_WAYPOINT);
+		world.DeployBoat(false, 400, speed, Boat.TO_WAYPOINT);
+		world.DeployBoat(true, 600, speed, Boat.TO_WAYPOINT);
 	}
 
 
@@ -511,7 +511,7 @@ public class StoreMode : Mode
 		{
 			for(int i = 0; i < world.enabledFish.Count; i++)
 			{
-				if(world.enabledFish[i].type == Fish.SPEED_TYPE)
+				if(world.enabledFish[i].type == Fish.SPEED_FISH)
 				{
 					world.activeSchool.Add(world.enabledFish[i]);
 				}
@@ -543,7 +543,7 @@ public class StoreMode : Mode
 				x += Random.Range(-TOUCH_PADDING, TOUCH_PADDING);
 				y += Random.Range(-TOUCH_PADDING, TOUCH_PADDING);
 
-				world.DeployFinger(Finger.TAP, x,y);
+				world.DeployFinger(Finger.DOUBLE_TAP, x,y);
 				targetBounds.x = x;
 				targetBounds.y = y;
 				touchTipTimer = 0;
@@ -585,14 +585,14 @@ public class StoreMode : Mode
 		if(world.enabledBoats.Count == 0)
 		{
 			previewFish.SetBoundries(LEFT_BOUNDRY, RIGHT_BOUNDRY);
-			world.DeployBoat(false, RIGHT_BOUNDRY + 100, Boat.SPEED, Boat.ACTIVE);
+			world.DeployBoat(false, RIGHT_BOUNDRY + 100, Boat.SPEED, Boat.TO_WAYPOINT);
 		}
 
 		if(world.activeSchool.piranha == null)
 		{
 			for(int i = 0; i < world.enabledFish.Count; i++)
 			{
-				if(world.enabledFish[i].type == Fish.PIRANHA_TYPE)
+				if(world.enabledFish[i].type == Fish.PIRANHA_FISH)
 				{
 					world.activeSchool.Add(world.enabledFish[i]);
 				}
@@ -606,14 +606,14 @@ public class StoreMode : Mode
 
 			// Odd counts watch spot one and need the net below y 360. Even counts watch spot two
 			// and need it above y 50.
-			int netToWatch = (netCount % 2 != 0) ? Net.AT_SPOT_ONE_BEFORE : Net.AT_SPOT_TWO_BEFORE;
+			int netToWatch = (netCount % 2 != 0) ? Net.DROPPING : Net.RAISING;
 			bool netAtRightSpot = (netCount % 2 != 0) ? net.position.y < 360 : net.position.y > 50;
 
 			if(net.state == netToWatch && world.activeSchool.attackReady)
 			{
 				if(world.finger.active == false && netAtRightSpot)
 				{
-					world.DeployFinger(Finger.TAP, net.position.x, net.position.y);
+					world.DeployFinger(Finger.DOUBLE_TAP, net.position.x, net.position.y);
 				}
 				else
 				{
@@ -650,7 +650,7 @@ public class StoreMode : Mode
 		{
 			for(int i = 0; i < world.enabledFish.Count; i++)
 			{
-				if(world.enabledFish[i].type == Fish.PUFFER_TYPE)
+				if(world.enabledFish[i].type == Fish.PUFFER_FISH)
 				{
 					world.activeSchool.Add(world.enabledFish[i]);
 				}
@@ -659,7 +659,7 @@ public class StoreMode : Mode
 
 		for(int i = 0; i < world.activeSchool.fishies.Count; i++)
 		{
-			if(world.activeSchool.fishies[i].type == Fish.BUSHEL && world.activeSchool.fishies[i].state != 1)
+			if(world.activeSchool.fishies[i].type == Fish.NORMAL_FISH && world.activeSchool.fishies[i].state != 1)
 			{
 				world.activeSchool.fishies[i].ChangeState(1);
 			}
@@ -676,7 +676,7 @@ public class StoreMode : Mode
 			{
 				if(world.activeSchool.inflateReady)
 				{
-					world.DeployShark(true, 200f, Shark.STALKER, 250);
+					world.DeployShark(true, 200f, Shark.ATTACK_FISH, 250);
 				}
 			}
 			else
@@ -685,7 +685,7 @@ public class StoreMode : Mode
 				{
 					if(world.finger.active == false)
 					{
-						world.DeployFinger(Finger.TAP, previewFish.position.x, previewFish.position.y);
+						world.DeployFinger(Finger.DOUBLE_TAP, previewFish.position.x, previewFish.position.y);
 					}
 					else if(world.finger.active == true)
 					{
@@ -738,7 +738,7 @@ public class StoreMode : Mode
 						if(enC.position.x > LEFT_BOUNDRY && enC.position.x < RIGHT_BOUNDRY)
 						{
 							targetCrab = enC;
-							world.DeployFinger(Finger.TAP, targetCrab.position.x, targetCrab.position.y);
+							world.DeployFinger(Finger.DOUBLE_TAP, targetCrab.position.x, targetCrab.position.y);
 							break;
 						}
 					}
@@ -768,7 +768,7 @@ public class StoreMode : Mode
 		// A zero from GetSeabedPosition means no clear spot was found, so nothing is spawned.
 		if(x != 0)
 		{
-			world.DeployCrab(dir, x, 100, Crab.ACTIVE_STATE);
+			world.DeployCrab(dir, x, 100, Crab.WALK);
 		}
 	}
 
@@ -924,8 +924,8 @@ public class StoreMode : Mode
 			if(world != null && world.activeSchool != null)
 			{
 				// GetFish is dereferenced here before the null check on the next lines.
-				world.activeSchool.PufferCanInflate(GetFish(Fish.PUFFER_TYPE).position);
-				Fish puffer = GetFish(Fish.PUFFER_TYPE);
+				world.activeSchool.PufferCanInflate(GetFish(Fish.PUFFER_FISH).position);
+				Fish puffer = GetFish(Fish.PUFFER_FISH);
 				if(puffer != null)
 				{
 					puffer.ChangeState(0);
@@ -940,7 +940,7 @@ public class StoreMode : Mode
 		{
 			foreach(Fish f in world.enabledFish)
 			{
-				if(f.type == Fish.BUSHEL)
+				if(f.type == Fish.NORMAL_FISH)
 					f.Gtfo();
 				else
 					f.InstaCooldown();
@@ -995,26 +995,26 @@ public class StoreMode : Mode
 			timeSinceLaunch += delta;
 			switch(state)
 			{
-				case Fish.SPEED_TYPE:
+				case Fish.SPEED_FISH:
 					SpeedTutorial(delta);
 					break;
 				
-				case Fish.SUCKER_TYPE:
+				case Fish.SUCTION_FISH:
 					SuckerTutorial();
 					UpdateBubbles(delta);
 					break;
 					
-				case Fish.PIRANHA_TYPE:
+				case Fish.PIRANHA_FISH:
 					PiranhaTutorial();
 					break;
 					
-				case Fish.PUFFER_TYPE:
+				case Fish.PUFFER_FISH:
 					// The puffer demo waits 2 seconds after launch so the dropped fish can arrive.
 					if(timeSinceLaunch > 2)
 						PufferTutorial();
 					break;
 					
-				case Fish.RAINBOW_TYPE:
+				case Fish.RAINBOW_FISH:
 					RaindbowTutorial(delta);
 					break;
 					

@@ -40,7 +40,7 @@ public class SuctionFish : Fish
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0;
 		numCohesionFish = 0;
-		type = Fish.SUCKER_TYPE;
+		type = Fish.SUCTION_FISH;
 		sucking = false;
 		mouthOpen = false;
 		mouthInAction = false;
@@ -78,13 +78,13 @@ public class SuctionFish : Fish
 	public override void ChangeState(int newState)
 	{
 		base.ChangeState(newState);
-		// Checks the state after base.ChangeState. In ending, eaten or closing states, the bubbles
+		// Checks the state after base.ChangeState. In leaving, eaten or caught states, the bubbles
 		// it is holding are let go.
-		if(state == Fish.ENDED_TRIP_STATE || state == Fish.EATEN_STATE || state == CLOSING_MOUTH_STATE)
+		if(state == Fish.GTFO || state == Fish.EATEN || state == CAUGHT)
 		{
 			ReleaseBubbles();
 		}
-		if(newState == CLOSING_MOUTH_STATE)
+		if(newState == CAUGHT)
 		{
 			mouthInAction = true;
 			animSprite.Play("closing");
@@ -264,7 +264,7 @@ public class SuctionFish : Fish
 
 		// Suction is only checked while swimming, which matches the states where ChangeState
 		// releases the bubbles.
-		if(state != Fish.ENDED_TRIP_STATE && state != Fish.EATEN_STATE && state != CLOSING_MOUTH_STATE)
+		if(state != Fish.GTFO && state != Fish.EATEN && state != CAUGHT)
 		{
 			DetectBubble();
 		}
