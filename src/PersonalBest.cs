@@ -6,7 +6,7 @@ public class PersonalBest : MonoBehaviour {
 	public tfMain main;
 
 	void Awake () {
-		scoreLabel = (UILabel)this.GetComponent<UILabel>();
+		scoreLabel = this.GetComponent<UILabel>();
 		main = Camera.mainCamera.GetComponent<tfMain>();
 	}
 

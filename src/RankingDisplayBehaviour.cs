@@ -11,7 +11,7 @@ public class RankingDisplayBehaviour : MonoBehaviour {
 	public int count = 5;
 	
 	void Awake () {
-		rankingLabel = (UILabel)this.GetComponent<UILabel>();
+		rankingLabel = this.GetComponent<UILabel>();
 		// title starts empty, so the label shows the rank alone unless a title is set later.
 		title = string.Empty;
 	}
