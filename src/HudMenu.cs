@@ -58,12 +58,12 @@ public class HudMenu : MonoBehaviour {
 	
 	private string GetSpriteName(int itemId) {
 		switch (itemId) {
-		case 1000: return "GUI-Icon-Shop-Item-PhaleWhale";
-		case 1001: return "GUI-Icon-Shop-Item-PeaceGreen1";
-		case 1002: return "GUI-Icon-Shop-Item-Fishdrop";
-		case 1003: return "GUI-Icon-Shop-Item-Squid2";
-		case 1004: return "GUI-Icon-Shop-Item-Starfish9";
-		case 1005: return "GUI-Icon-Shop-Item-Pearl2";
+		case ItemId.Phale: return "GUI-Icon-Shop-Item-PhaleWhale";
+		case ItemId.ProtestorBoat: return "GUI-Icon-Shop-Item-PeaceGreen1";
+		case ItemId.MysteryFish: return "GUI-Icon-Shop-Item-Fishdrop";
+		case ItemId.Squid: return "GUI-Icon-Shop-Item-Squid2";
+		case ItemId.Starfish: return "GUI-Icon-Shop-Item-Starfish9";
+		case ItemId.Pearl: return "GUI-Icon-Shop-Item-Pearl2";
 		// Unknown ids get no sprite name.
 		default: return string.Empty;
 		}
