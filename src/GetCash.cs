@@ -11,9 +11,7 @@ public class GetCash : MonoBehaviour {
 	private static UISprite sprite;
 	
 	void Start() {
-		GameObject temp = GameObject.Find("GUI-Panel-Store(Clone)");
-		
-		storeManager = temp.GetComponent<StoreManager>();
+		storeManager = GameObject.Find("GUI-Panel-Store(Clone)").GetComponent<StoreManager>();
 		sprite = this.gameObject.transform.FindChild("CoinsSprite").GetComponent<UISprite>();
 	}
 	
