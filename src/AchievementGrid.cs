@@ -123,17 +123,17 @@ public class AchievementGrid : MonoBehaviour {
 		itemSelected = true;
 		selectedAchievement = item;
 
-		int weDontNeedNoStinkingCounters = 0;
+		int openCount = 0;
 
 		for (int i=0; i<buttons.Count; i++) {
 			if (buttons[i].open) {
-				weDontNeedNoStinkingCounters++;
+				openCount++;
 			}
 		}
 
 		// The new item is scaled up here only if nothing is open, otherwise it waits for the old
 		// item to finish closing.
-		if (weDontNeedNoStinkingCounters == 0) {
+		if (openCount == 0) {
 			selectedAchievement.ScaleUp();
 		}
 	}
