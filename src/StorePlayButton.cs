@@ -19,10 +19,10 @@ public class StorePlayButton : MonoBehaviour {
 	{
 		// The attention icon child is optional. Its visibility is refreshed each time the button
 		// is enabled.
-		Transform garchomp = this.transform.Find("GUI-Icon-Attention");	
-		if (garchomp != null)
+		Transform attention = this.transform.Find("GUI-Icon-Attention");	
+		if (attention != null)
 		{
-			garchomp.gameObject.SetActiveRecursively(AttentionManager.ShowPlayAttn());
+			attention.gameObject.SetActiveRecursively(AttentionManager.ShowPlayAttn());
 		}
 	}
 }
