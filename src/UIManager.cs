@@ -570,7 +570,7 @@ public class UIManager
             fishCounter.SetActiveRecursively(false);
       }
    }
-   private void SetFishCounter(int fishCount, Vector3 position)
+   private void SetFishCounter(int lostFish, Vector3 position)
    {
       // Moves the counter to the school only after the last one has fully faded, so losses in a
       // row stay in one place.
@@ -589,7 +589,7 @@ public class UIManager
          lossCount = 0;
          fishCounter.SetActiveRecursively(true);
       }
-      lossCount += fishCount;
+      lossCount += lostFish;
       countColor2.a = 2;
       countColor.a = .78f;
       fishCounterText.text = "" + lossCount;
@@ -614,13 +614,13 @@ public class UIManager
       // only update the label.
       int fishActive = world.activeSchool.fishies.Count;
       int bubbles = StatisticsTracker.bubbleChain;
-      int coinMultiplier = StatisticsTracker.bubbleCoins;
+      int coinCount = StatisticsTracker.bubbleCoins;
 
       // Update coin count
-      if(coinMultiplier != prevCoins)
+      if(coinCount != prevCoins)
       {
-         prevCoins = coinMultiplier;
-         coins.text = "" + coinMultiplier;
+         prevCoins = coinCount;
+         coins.text = "" + coinCount;
       }
 
       if(fishActive != prevFishCount)
