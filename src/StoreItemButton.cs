@@ -142,9 +142,9 @@ public class StoreItemButton : MonoBehaviour {
         parentGrid.ItemClosed();
     }
 	
-	public void Setup(StoreManager storeManager, ItemGrid grid, int id, string sprite, string name, string desription, string unlockText, int cost, int count, bool preferenced, bool unlocked) {
+	public void Setup(StoreManager storeManager, ItemGrid grid, int id, string sprite, string name, string description, string unlockText, int cost, int count, bool preferenced, bool unlocked) {
 		nameLabel.text = name;
-		descriptionLabel.text = desription;
+		descriptionLabel.text = description;
 		costLabel.text = "" + cost;
 		countLabel.text = "" + count;
 		preference.isChecked = preferenced;
@@ -169,9 +169,9 @@ public class StoreItemButton : MonoBehaviour {
 		iconCheckbox.checkSprite.spriteName = preference.checkSprite.spriteName;
 	}
 	
-	public void Setup(StoreManager storeManager, ItemGrid grid, int id, string sprite, string name, string desription, string unlockText, int cost, int count, bool preferenced) {
+	public void Setup(StoreManager storeManager, ItemGrid grid, int id, string sprite, string name, string description, string unlockText, int cost, int count, bool preferenced) {
 		nameLabel.text = name;
-		descriptionLabel.text = desription;
+		descriptionLabel.text = description;
 		costLabel.text = "" + cost;
 		countLabel.text = "" + count;
 		preference.isChecked = preferenced;
