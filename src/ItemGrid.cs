@@ -232,21 +232,21 @@ public class ItemGrid : MonoBehaviour {
     public void ManuallyOpen(int itemId)
     {
         StoreItemButton item = null;
-        bool dontLetIn = true;
+        bool canOpen = true;
         for (int i = 0; i < buttons.Count; i++)
         {
-            dontLetIn = !buttons[i].animating;
+            canOpen = !buttons[i].animating;
             if (buttons[i].itemId == itemId)
             {
                 item = buttons[i];
             }
-            if (!dontLetIn)
+            if (!canOpen)
             {
                 return;
             }
         }
 
-        if (dontLetIn && item != null)
+        if (canOpen && item != null)
         {
             item.Open();
         }
