@@ -221,34 +221,34 @@ public class tfMain : MonoBehaviour
 		// Example: 1920x1080 gives aspect 1.78, over 1.5, so height becomes 534 and the x offset
 		// is (1.78*534-800)/2, about 75.
 		float aspect = ((float)Screen.width)/Screen.height;
-		float width = 0;
+		float height = 0;
 		
 		if(aspect > 1.5f) {
 			//adjust width to fit the maximum aspect ratio
 			//this means we will always scale to fit height first
-			width = 534.0f;
-			cameraXOffset = (aspect * width - FRUSTUM_WIDTH) * 0.5f;
+			height = 534.0f;
+			cameraXOffset = (aspect * height - FRUSTUM_WIDTH) * 0.5f;
 		} else {
 			//height will fit properly with no adjustments
-			width = FRUSTUM_WIDTH/aspect;
+			height = FRUSTUM_WIDTH/aspect;
 		}
 		
 	//	assign to world size
-		float yo = (FRUSTUM_HEIGHT-width) / 2.0f;
+		float yOffset = (FRUSTUM_HEIGHT-height) / 2.0f;
 		
 		GameObject ui = GameObject.Find("UI Root (2D)");
 		
 		UIRoot root = ui.GetComponent<UIRoot>();
-		root.manualHeight = (int)width; 
+		root.manualHeight = (int)height; 
 		
-		WORLD_HEIGHT = (int)width;
+		WORLD_HEIGHT = (int)height;
 		
 		Vector3 newPos = refCamera.transform.position;
-		newPos.y -= yo;
+		newPos.y -= yOffset;
 		refCamera.transform.position = newPos;
 		
 		//clipping planes
-		refCamera.orthographicSize = width / 2.0f;
+		refCamera.orthographicSize = height / 2.0f;
 	}
 	
 	public void PauseGame() {
