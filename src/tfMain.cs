@@ -455,12 +455,12 @@ public class tfMain : MonoBehaviour
             {
                 if (GamePrefs.GetInt(i + "HScore") < scoreToAdd)
                 {
-                    int newInt = GamePrefs.GetInt(i + "HScore");
-                    string newString = GamePrefs.GetString(i + "HScoreName");
+                    int displacedScore = GamePrefs.GetInt(i + "HScore");
+                    string displacedName = GamePrefs.GetString(i + "HScoreName");
                     GamePrefs.SetInt(i + "HScore", scoreToAdd);
                     GamePrefs.SetString(i + "HScoreName", nameToAdd);
-                    scoreToAdd = newInt;
-                    nameToAdd = newString;
+                    scoreToAdd = displacedScore;
+                    nameToAdd = displacedName;
                 }
             }
             else
