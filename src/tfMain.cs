@@ -121,8 +121,8 @@ public class tfMain : MonoBehaviour
 		// first run
 		if(GamePrefs.GetInt(firstRunKey, 0) == 0) {
 			GamePrefs.SetInt(firstRunKey, 1);
-			ItemManager.AddCount(1002);
-			GamePrefs.SetInt("Item1", 1002);
+			ItemManager.AddCount(ItemManager.FISH_DROP);
+			GamePrefs.SetInt("Item1", ItemManager.FISH_DROP);
 		}
 
 		Resources.UnloadUnusedAssets ();
