@@ -410,15 +410,13 @@ public class tfMain : MonoBehaviour
 	}
 	
 	public bool IsDoubleTap(Vector2 firstTapPos, Vector2 secondTapPos, float firstTapTime, float secondTapTime) {
-		bool returnValue;
 		float timeDifference = secondTapTime - firstTapTime;
 		
 		float posDifference = Vector2.Distance(firstTapPos, secondTapPos);
 		
 		// DOUBLE_TAP_DIST_2 is used, not DOUBLE_TAP_DIST; taps within 0.6 s and 50 units count as
 		// double.
-		returnValue = timeDifference < DOUBLE_TAP_DELAY && posDifference < DOUBLE_TAP_DIST_2;
-		return returnValue;
+		return timeDifference < DOUBLE_TAP_DELAY && posDifference < DOUBLE_TAP_DIST_2;
 	}
 	
 	public void TouchMove(Vector2 mousePosition) {
