@@ -61,13 +61,13 @@ public class AchievementListButton : MonoBehaviour {
 		temp = cashObject.transform.localPosition;
 		cashTween.from = temp;
 
-		Transform tempTransform = transform.FindChild("Description");
-		descriptionTween = tempTransform.GetComponent<TweenScale>();
+		Transform descriptionTransform = transform.FindChild("Description");
+		descriptionTween = descriptionTransform.GetComponent<TweenScale>();
 		descriptionTween.eventReceiver = gameObject;
-		descriptionScale = tempTransform.localScale;
+		descriptionScale = descriptionTransform.localScale;
 		// The description starts at zero scale and is grown back to descriptionScale when opened.
 		temp.Set(0,0,0);
-		tempTransform.localScale = temp;
+		descriptionTransform.localScale = temp;
 
 
 		backgroundPositionTween = backgroundObject.GetComponent<TweenPosition>();
