@@ -121,8 +121,8 @@ public class tfMain : MonoBehaviour
 		// first run
 		if(GamePrefs.GetInt(firstRunKey, 0) == 0) {
 			GamePrefs.SetInt(firstRunKey, 1);
-			ItemManager.AddCount(1002);
-			GamePrefs.SetInt("Item1", 1002);
+			ItemManager.AddCount(ItemManager.FISH_DROP);
+			GamePrefs.SetInt("Item1", ItemManager.FISH_DROP);
 		}
 
 		Resources.UnloadUnusedAssets ();
@@ -221,34 +221,34 @@ public class tfMain : MonoBehaviour
 		// Example: 1920x1080 gives aspect 1.78, over 1.5, so height becomes 534 and the x offset
 		// is (1.78*534-800)/2, about 75.
 		float aspect = ((float)Screen.width)/Screen.height;
-		float width = 0;
+		float height = 0;
 		
 		if(aspect > 1.5f) {
 			//adjust width to fit the maximum aspect ratio
 			//this means we will always scale to fit height first
-			width = 534.0f;
-			cameraXOffset = (aspect * width - FRUSTUM_WIDTH) * 0.5f;
+			height = 534.0f;
+			cameraXOffset = (aspect * height - FRUSTUM_WIDTH) * 0.5f;
 		} else {
 			//height will fit properly with no adjustments
-			width = FRUSTUM_WIDTH/aspect;
+			height = FRUSTUM_WIDTH/aspect;
 		}
 		
 	//	assign to world size
-		float yo = (FRUSTUM_HEIGHT-width) / 2.0f;
+		float yOffset = (FRUSTUM_HEIGHT-height) / 2.0f;
 		
 		GameObject ui = GameObject.Find("UI Root (2D)");
 		
 		UIRoot root = ui.GetComponent<UIRoot>();
-		root.manualHeight = (int)width; 
+		root.manualHeight = (int)height; 
 		
-		WORLD_HEIGHT = (int)width;
+		WORLD_HEIGHT = (int)height;
 		
 		Vector3 newPos = refCamera.transform.position;
-		newPos.y -= yo;
+		newPos.y -= yOffset;
 		refCamera.transform.position = newPos;
 		
 		//clipping planes
-		refCamera.orthographicSize = width / 2.0f;
+		refCamera.orthographicSize = height / 2.0f;
 	}
 	
 	public void PauseGame() {
@@ -410,15 +410,13 @@ public class tfMain : MonoBehaviour
 	}
 	
 	public bool IsDoubleTap(Vector2 firstTapPos, Vector2 secondTapPos, float firstTapTime, float secondTapTime) {
-		bool returnValue;
 		float timeDifference = secondTapTime - firstTapTime;
 		
 		float posDifference = Vector2.Distance(firstTapPos, secondTapPos);
 		
 		// DOUBLE_TAP_DIST_2 is used, not DOUBLE_TAP_DIST; taps within 0.6 s and 50 units count as
 		// double.
-		returnValue = timeDifference < DOUBLE_TAP_DELAY && posDifference < DOUBLE_TAP_DIST_2;
-		return returnValue;
+		return timeDifference < DOUBLE_TAP_DELAY && posDifference < DOUBLE_TAP_DIST_2;
 	}
 	
 	public void TouchMove(Vector2 mousePosition) {
@@ -455,12 +453,12 @@ public class tfMain : MonoBehaviour
             {
                 if (GamePrefs.GetInt(i + "HScore") < scoreToAdd)
                 {
-                    int newInt = GamePrefs.GetInt(i + "HScore");
-                    string newString = GamePrefs.GetString(i + "HScoreName");
+                    int displacedScore = GamePrefs.GetInt(i + "HScore");
+                    string displacedName = GamePrefs.GetString(i + "HScoreName");
                     GamePrefs.SetInt(i + "HScore", scoreToAdd);
                     GamePrefs.SetString(i + "HScoreName", nameToAdd);
-                    scoreToAdd = newInt;
-                    nameToAdd = newString;
+                    scoreToAdd = displacedScore;
+                    nameToAdd = displacedName;
                 }
             }
             else
