@@ -7,7 +7,7 @@ public class WorldsBestScore : MonoBehaviour {
 	public int count = 5;
 	
 	void Awake () {
-		scoreLabel = (UILabel)this.GetComponent<UILabel>();
+		scoreLabel = this.GetComponent<UILabel>();
 	}
 
 	void OnEnable() {
