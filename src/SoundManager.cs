@@ -226,12 +226,12 @@ public class SoundManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Unity passes true when pausing, so focus is inverted to fade out on pause.
+	/// Unity passes true when pausing, so paused is inverted to fade out on pause.
 	/// </summary>
-	void OnApplicationPause(bool focus) {
+	void OnApplicationPause(bool paused) {
 		iosFadeOffsetHack = Time.deltaTime * fadeRate;
 		if(fadeIsReady) {
-			FadeAudioOnFocus(!focus);
+			FadeAudioOnFocus(!paused);
 		}
 	}
 	
