@@ -500,14 +500,14 @@ public class StatisticsTracker
 	private static void UpdateCareerStat (int gameValue, string key)
 	{
 		// Adds this game's value onto the stored total.
-		int best = GamePrefs.GetBestInt(key) + gameValue;
-		GamePrefs.SetInt(key, best);
+		int total = GamePrefs.GetBestInt(key) + gameValue;
+		GamePrefs.SetInt(key, total);
 	}
 
 	private static void UpdateCareerStat (float gameValue, string key)
 	{
-		float best = GamePrefs.GetBestFloat (key) + gameValue;
-		GamePrefs.SetFloat (key, best);
+		float total = GamePrefs.GetBestFloat (key) + gameValue;
+		GamePrefs.SetFloat (key, total);
 	}
 	
 	public static int pearlEffectiveUse;
