@@ -308,7 +308,7 @@ public class StatisticsTracker
 		Lumos.Event ("Per Game: Alive Time", aliveTime);
 		Lumos.Event ("Per Game: Bubbles Caught", totalBubblesCaught);
 		// Darwin spawns are only reported when item 3 is equipped.
-		if (StoreManager.IsFishEquiped (3)) {
+		if (StoreManager.IsFishEquiped (ItemId.MitosisFish)) {
 			Lumos.Event ("Per Game: Darwin Fish Spawned", mitosisSpawns);
 		}
 		Lumos.Event ("Per Game: Fish Lost: Total", totalFishLost);
@@ -347,17 +347,17 @@ public class StatisticsTracker
 	{
 		switch (itemId) 
 		{
-			case 1:
+			case ItemId.SpeedFish:
 				return "Flash";
-			case 2:
+			case ItemId.SuctionFish:
 				return "Hoover";
-			case 3:
+			case ItemId.MitosisFish:
 				return "Darwin";
-			case 5:
+			case ItemId.RainbowFish:
 				return "Sparkles";
-			case 6:
+			case ItemId.PufferFish:
 				return "Blimp";
-			case 4:
+			case ItemId.PiranhaFish:
 				return "Nibbles";
 			default:
 				return "None";
@@ -372,22 +372,22 @@ public class StatisticsTracker
 		string itemName;
 		switch (itemId) 
 		{
-		case 1002:
+		case ItemId.MysteryFish:
 			itemName = "Fish drop";
 			break;
-		case 1000:
+		case ItemId.Phale:
 			itemName = "Phale Whale";
 			break;
-		case 1001:
+		case ItemId.ProtestorBoat:
 			itemName = "Activists";
 			break;
-		case 1003:
+		case ItemId.Squid:
 			itemName = "Squid";
 			break;
-		case 1005:
+		case ItemId.Pearl:
 			itemName = "Instant Cooldown";
 			break;
-		case 1004:
+		case ItemId.Starfish:
 			itemName = "Starfish Shield";
 			break;
 		default:
