@@ -32,22 +32,22 @@ public class IAPGrid : MonoBehaviour {
 	
 	public void AddItem(StoreManager storeManager, int id, string spriteName, string name, string description, string coins, string price)  {
 		// instantiate button
-		GameObject temp = Instantiate(Resources.Load("GUI-ListItem-Shop-Coins-Android 1")) as GameObject;
+		GameObject listItem = Instantiate(Resources.Load("GUI-ListItem-Shop-Coins-Android 1")) as GameObject;
 		
 		// set transform properties
-		temp.transform.parent = gameObject.transform;
+		listItem.transform.parent = gameObject.transform;
 		// Each entry is parented at scale 1 and placed at x 0, y 0, keeping its z; the UIGrid then
 		// lays them out 90 units apart.
-		this.temp.Set(1, 1, 1);
-		temp.transform.localScale = this.temp;
-		this.temp = temp.transform.localPosition;
-		this.temp.x = 0;
-		this.temp.y = 0;
+		temp.Set(1, 1, 1);
+		listItem.transform.localScale = temp;
+		temp = listItem.transform.localPosition;
+		temp.x = 0;
+		temp.y = 0;
 		
-		temp.transform.localPosition = this.temp;
-		temp.SetActiveRecursively(true);
+		listItem.transform.localPosition = temp;
+		listItem.SetActiveRecursively(true);
 		
-		IAPListButton button = temp.GetComponent<IAPListButton>();
+		IAPListButton button = listItem.GetComponent<IAPListButton>();
 		button.Setup(this, storeManager, id, spriteName, name, description, coins, price, true);
 		button.ShowDescription(false);
 		
