@@ -123,8 +123,8 @@ public class IAPListButton : MonoBehaviour {
 		buyObject.SetActiveRecursively(false);
 	}
 	
-	public void ShowDescription(bool flag) {
-		descriptionLabel.enabled = flag;
+	public void ShowDescription(bool show) {
+		descriptionLabel.enabled = show;
 	}
 	
 	// setup icon sprite, description text
