@@ -6,8 +6,8 @@ public class BuyButton : MonoBehaviour {
 
 	void Start () {
         // Needs a store panel clone in the scene when this starts; clicking it does nothing.
-        GameObject temp = GameObject.Find("StorePanel(Clone)");
-        storeManager = temp.GetComponent<StoreManager>();
+        GameObject storePanel = GameObject.Find("StorePanel(Clone)");
+        storeManager = storePanel.GetComponent<StoreManager>();
 	}
 
 	void OnClick () {
