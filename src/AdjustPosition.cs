@@ -18,12 +18,12 @@ public class AdjustPosition : MonoBehaviour {
 		}
 		else
 		{
-			newHeight = World.WIDTH / screenAspect;
+			newHeight = tfMain.FRUSTUM_WIDTH / screenAspect;
 		}
 		
 		// Half the difference between the 480 design height and the visible height; for a 4:3
 		// screen, 800/1.333 gives 600, so (480-600)/2 = -60.
-		float offScreenBy = (World.HEIGHT-newHeight) /2.0f;
+		float offScreenBy = (tfMain.FRUSTUM_HEIGHT-newHeight) /2.0f;
 		
 		if( alignTop )
 		{
