@@ -33,7 +33,7 @@ public class GetCash : MonoBehaviour {
 	/// <summary>
 	/// Same toggle as a click, for callers without a button, such as the low-funds prompt.
 	/// </summary>
-	public static void ManuaOpenIAP() {
+	public static void ManualOpenIAP() {
 		if (!IAPOpen && !IAPTween.animating) {
 			OpenIAP();
 		} else if (IAPOpen && !IAPTween.animating) {

@@ -4,6 +4,6 @@ public class InsufficientFundsYes : MonoBehaviour {
 	void OnClick() {
 		tfMain.uiManager.RemoveNoFunds();
 		// Toggles, so this closes the store if it was already open.
-		GetCash.ManuaOpenIAP();
+		GetCash.ManualOpenIAP();
 	}
 }

@@ -29,7 +29,7 @@ public class ItemGrid : MonoBehaviour {
         itemSelected = false;
 	}
 
-    public void AddItem(StoreManager storeManager, int id, string sprite, string name, string desription, string unlockText, int cost, int count, bool preferenced, bool unlocked)
+    public void AddItem(StoreManager storeManager, int id, string sprite, string name, string description, string unlockText, int cost, int count, bool preferenced, bool unlocked)
     {
         // Fish entries use a different prefab from the item overload below; both rely on the
         // resource name resolving, or the instantiate result is null.
@@ -38,7 +38,7 @@ public class ItemGrid : MonoBehaviour {
         temp.Set(1.2f, 1.2f, 1f);
         go.transform.localScale = temp;
         StoreItemButton button = go.GetComponent<StoreItemButton>();
-        button.Setup(storeManager, this, id, sprite, name, desription, unlockText, cost, count, preferenced, unlocked);
+        button.Setup(storeManager, this, id, sprite, name, description, unlockText, cost, count, preferenced, unlocked);
         buttons.Add(button);
         // Cell height is reapplied on every add, and repositionNow makes the grid lay out the new
         // child on its next update.
@@ -46,14 +46,14 @@ public class ItemGrid : MonoBehaviour {
         grid.repositionNow = true;
     }
 
-    public void AddItem(StoreManager storeManager, int id, string sprite, string name, string desription, string unlockText, int cost, int count, bool preferenced)
+    public void AddItem(StoreManager storeManager, int id, string sprite, string name, string description, string unlockText, int cost, int count, bool preferenced)
     {
         GameObject go = Instantiate(Resources.Load("GUI-ListItem-Shop-Item 1")) as GameObject;
         go.transform.parent = gameObject.transform;
         temp.Set(1.2f, 1.2f, 1f);
         go.transform.localScale = temp;
         StoreItemButton button = go.GetComponent<StoreItemButton>();
-        button.Setup(storeManager, this, id, sprite, name, desription, unlockText, cost, count, preferenced);
+        button.Setup(storeManager, this, id, sprite, name, description, unlockText, cost, count, preferenced);
         buttons.Add(button);
         grid.cellHeight = 95f;
         grid.repositionNow = true;
