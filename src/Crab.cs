@@ -283,7 +283,7 @@ public class Crab : MovingObject {
 		ChangeState(WAIT);
 	}
 
-	private void FinishedClawsDown(tk2dAnimatedSprite spire, int clipId) {
+	private void FinishedClawsDown(tk2dAnimatedSprite sprite, int clipId) {
 		this.crabAnim.animationCompleteDelegate = null;
 		ChangeState(WALK);
 	}

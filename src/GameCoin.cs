@@ -97,15 +97,15 @@ public class GameCoin : MovingObject
 			// offset of (0, 7); with total 7 the step is 51, not 51.43.
 			float angle=360/total;
 			angle*=number;
-			float angleIndRad=0.017453292f*angle;
+			float angleInRad=0.017453292f*angle;
 		
-			if (angleIndRad > 360.0f)
+			if (angleInRad > 360.0f)
 			{
-				angleIndRad-=360.0f;
+				angleInRad-=360.0f;
 			}
 		
-			float offsetX=x+radius*Mathf.Cos(angleIndRad);
-			float offsetY=y+radius*Mathf.Sin(angleIndRad);
+			float offsetX=x+radius*Mathf.Cos(angleInRad);
+			float offsetY=y+radius*Mathf.Sin(angleInRad);
 		
 			relativePosition.Set(offsetX, offsetY);
 		}

@@ -52,14 +52,14 @@ public class NetRope : MonoBehaviour
 		this.lastPoint = this.root;
 		for (int i = 0; i < this.vertexCount; i++)
 		{
-			// num runs from 0 to 2, so num2 is a parabola that is 0 at the root, 1 at mid-rope and
+			// progress runs from 0 to 2, so swayScale is a parabola that is 0 at the root, 1 at mid-rope and
 			// near 0 at the end; the sway is widest in the middle.
-			float num = (float)i / (float)this.vertexCount * 2f;
-			float num2 = -Mathf.Pow(num - 1f, 2f) + 1f;
-			float num3 = this.root.x + num2 * this.amp * Mathf.Sin((Time.time * this.waveSpeed - (float)i) / this.period);
+			float progress = (float)i / (float)this.vertexCount * 2f;
+			float swayScale = -Mathf.Pow(progress - 1f, 2f) + 1f;
+			float swayX = this.root.x + swayScale * this.amp * Mathf.Sin((Time.time * this.waveSpeed - (float)i) / this.period);
 			// Each vertex is stepIncrement lower than the previous one, so the line spans depth
 			// below the root.
-			this.lastPoint.Set(num3, this.lastPoint.y - this.stepIncrement, this.lastPoint.z);
+			this.lastPoint.Set(swayX, this.lastPoint.y - this.stepIncrement, this.lastPoint.z);
 			this.rope.SetPosition(i, this.lastPoint);
 		}
 	}

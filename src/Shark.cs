@@ -331,12 +331,12 @@ public class Shark : MovingObject
 	{
 		// Chase weight rises as the school shrinks: 45 fish give 0.02, 0 fish give 0.4, and 15
 		// fish give 0.02+0.38*(2/3)^2, about 0.19.
-		float fishesLeft = 1f - (float)world.activeSchool.fishies.Count / 45f;
+		float fishesLost = 1f - (float)world.activeSchool.fishies.Count / 45f;
 		
 		float weight = ATTACK_MAX_CHASE_WEIGHT - ATTACK_MIN_CHASE_WEIGHT;
 		
 		if (world.activeSchool.fishies.Count > 0)
-			weight *= fishesLeft * fishesLeft;
+			weight *= fishesLost * fishesLost;
 		
 		weight += ATTACK_MIN_CHASE_WEIGHT;
 		
@@ -390,9 +390,9 @@ public class Shark : MovingObject
 	
 	private Vector2 GenerateDirectionOffSet(Vector2 initialHeading)
 	{
-		float spawnOffset = 0f;
-		spawnOffset += Mathf.Atan2(initialHeading.y, initialHeading.x);
-		offSetVector.Set(Mathf.Cos(spawnOffset), Mathf.Sin(spawnOffset));
+		float headingAngle = 0f;
+		headingAngle += Mathf.Atan2(initialHeading.y, initialHeading.x);
+		offSetVector.Set(Mathf.Cos(headingAngle), Mathf.Sin(headingAngle));
 		return offSetVector;
 	}
 	

@@ -683,10 +683,10 @@ public class SpecialMode : Mode
 
 	public void SpawnFishBubble( )
 	{
-		int maxX = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
+		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
 		
 		int depth = -Random.Range( Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
-		world.DeployBubble( 2, GetBubbleSpeed(), maxX, depth);
+		world.DeployBubble( 2, GetBubbleSpeed(), xPos, depth);
 	}
 
 	void StoreTapPos( Vector2 tapPos )
@@ -841,7 +841,7 @@ public class SpecialMode : Mode
 	void UpdateBubbles( float delta )
 	{
 		nextBubbleTime += delta;
-		int maxX = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
+		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
 		
 		int depth = -Random.Range( Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
 		
@@ -878,15 +878,15 @@ public class SpecialMode : Mode
 
 			if( type == 2 )
 			{
-				world.DeployBubble( type, GetBubbleSpeed(), maxX, depth, GetBubbleFish() );
+				world.DeployBubble( type, GetBubbleSpeed(), xPos, depth, GetBubbleFish() );
 			}
 			else if( type == 1 )
 			{
-				world.DeployBubble( type, GetCoinCount(), GetBubbleSpeed(), maxX, depth );
+				world.DeployBubble( type, GetCoinCount(), GetBubbleSpeed(), xPos, depth );
 			}
 			else
 			{
-				world.DeployBubble( type, GetBubbleSpeed(), maxX, depth);
+				world.DeployBubble( type, GetBubbleSpeed(), xPos, depth);
 			}
 		}
 
@@ -904,9 +904,9 @@ public class SpecialMode : Mode
 			return 0;
 		}
 
-		int perfectSchool = (INITIAL_FISH_COUNT - world.enabledFish.Count) * 2;
+		int missingFishBonus = (INITIAL_FISH_COUNT - world.enabledFish.Count) * 2;
 		int fishChance = fishCoinScale;
-		fishChance += perfectSchool;
+		fishChance += missingFishBonus;
 		if( fishChance < 0)
 		{
 			return 0;
