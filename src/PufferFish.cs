@@ -78,7 +78,7 @@ public class PufferFish : Fish
 		timeSinceInflated = 0f;
 		cooldown = INFLATE_COOLDOWN;
 		
-		pearl = (tk2dAnimatedSprite)gameObject.transform.Find("Asset-Item-Pearl").GetComponent<tk2dAnimatedSprite>();
+		pearl = gameObject.transform.Find("Asset-Item-Pearl").GetComponent<tk2dAnimatedSprite>();
 		pearl.color = Color.clear;
 	}
 

@@ -122,11 +122,11 @@ public class Shark : MovingObject
 		{
 			if (child.name == "Asset-Predator-Shark-Body")
 			{
-				sharkBodyAnim = (tk2dAnimatedSprite)child.GetComponent<tk2dAnimatedSprite>();
+				sharkBodyAnim = child.GetComponent<tk2dAnimatedSprite>();
 			}
 			if (child.name == "Asset-Predator-Shark-Head")
 			{
-				sharkHeadAnim = (tk2dAnimatedSprite)child.GetComponent<tk2dAnimatedSprite>();
+				sharkHeadAnim = child.GetComponent<tk2dAnimatedSprite>();
 			}
 		}
 		gameObject.SetActiveRecursively(false);
@@ -578,7 +578,7 @@ public class Shark : MovingObject
 				{
 					return y - 95f;
 				}
-				if (tempY < (float)WIDTH / 2f)
+				if (tempY < WIDTH / 2f)
 				{
 					return 30f;
 				}
