@@ -104,13 +104,13 @@ public class BackgroundMode : Mode {
 			case SPAWN_BOTTOM:
 				// Negated so bottom spawns start below the world, up to SPAWN_PADDING under y = 0.
 				float pad = -Random.Range(0f, SPAWN_PADDING);
-				world.DeployFish(Random.Range(0, width), pad, 0);	
+				world.DeployFish(Random.Range(0, width), pad, Fish.IDLE);	
 				break;
 			case SPAWN_RIGHT:
-				world.DeployFish(width + Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), 0);	
+				world.DeployFish(width + Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), Fish.IDLE);	
 				break;
 			case SPAWN_LEFT:
-				world.DeployFish(0 - Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), 0);
+				world.DeployFish(0 - Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), Fish.IDLE);
 				break;
 			}
 		}
@@ -131,7 +131,7 @@ public class BackgroundMode : Mode {
 		else { 
 			boatTargetX = -400f; 
 		}
-		world.DeployBoat(true, boatTargetX, (float)newSpeed, 1);
+		world.DeployBoat(true, boatTargetX, (float)newSpeed, Boat.TO_WAYPOINT);
 		
 	}
 	
@@ -151,7 +151,7 @@ public class BackgroundMode : Mode {
 		float initialY = Random.Range(50f, 390f - Shark.HEIGHT);
 		int spawnDirection = Random.Range(0, 11);
 		bool spawnedLeft = spawnDirection > 5;
-		world.DeployShark(spawnedLeft, (float)newSpeed, 0, initialY);
+		world.DeployShark(spawnedLeft, (float)newSpeed, Shark.IDLE, initialY);
 		
 	}
 	

@@ -98,7 +98,7 @@ public class Boat : MovingObject {
 	
 	void DroppingNet() {
 		// While the net is in state 7 nothing here runs, so the boat stays in DROPPING_NET.
-		if( net.state != 7 ) {
+		if( net.state != Net.DESTROYED ) {
 			if( net.position.y < 70 && net.isFinishedOpen && !net.hasDropped  ) {
 				net.Open();
 			}

@@ -64,7 +64,7 @@ public class PufferFish : Fish
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0f;
 		numCohesionFish = 0;
-		type = 6;
+		type = PUFFER_FISH;
 		level = GetLevel();
 
 		sharkDefending = false;

@@ -136,8 +136,8 @@ public class Shark : MovingObject
 		visibility = 0f;
 		maxAccel = DEFAULT_MAX_ACCELERATION;
 		// Starts in ATTACK_SECTION until Deploy sets the real next state.
-		state = 2;
-		nextState = 2;
+		state = ATTACK_SECTION;
+		nextState = ATTACK_SECTION;
 		waitingTime = 0f;
 		fishAteCount = 0;
 		mouthOpen = false;
@@ -317,7 +317,7 @@ public class Shark : MovingObject
 				tfMain.soundManager.PlaySharkBite();
 			}
 			fishAteCount ++;
-			fish.ChangeState(7);
+			fish.ChangeState(Fish.EATEN);
 			StatisticsTracker.FishLostToShark();
 		}
 	}

@@ -260,7 +260,7 @@ public class SpecialMode : Mode
 			// Perk fish already in play are skipped, so each perk fish is on screen at most once.
 			if( !world.enabledFish.Contains( fish))
 			{
-				world.DeploySpecialFish( x, y, 1, fish.type);
+				world.DeploySpecialFish( x, y, Fish.FLOCK, fish.type);
 				spawnCount++;
 			}
 		}
@@ -296,7 +296,7 @@ public class SpecialMode : Mode
 		{
 			// Only fish bubbles (state 2) are checked, so a perk fish cannot sit in two bubbles at
 			// once.
-			if( world.enabledBubbles[i].state == 2 && world.enabledBubbles[i].fishType == fishType )
+			if( world.enabledBubbles[i].state == Bubble.FISH && world.enabledBubbles[i].fishType == fishType )
 			{
 				return true;
 			}
@@ -326,7 +326,7 @@ public class SpecialMode : Mode
 				fish.gtfoEnabled = false;
 				fish.net = null;
 				world.activeSchool.Add( fish);
-				fish.ChangeState( 1);
+				fish.ChangeState( Fish.FLOCK);
 			}
 		}
 
@@ -463,7 +463,7 @@ public class SpecialMode : Mode
 		{
 			float positionShift = Random.Range( -15, 15);
 			bool right = 1 == Random.Range( 0, 2);
-			world.DeployShark( right, GetSpawnSpeed( ), 2, startY + positionShift );
+			world.DeployShark( right, GetSpawnSpeed( ), Shark.ATTACK_SECTION, startY + positionShift );
 			startY += separation;
 		}
 	}
@@ -483,7 +483,7 @@ public class SpecialMode : Mode
 			{
 				float positionShift = Random.Range( -15, 15);
 				bool right = 1 == Random.Range( 0, 2);
-				world.DeployBoat( right, startX + positionShift, GetSpawnSpeed( ), 1);
+				world.DeployBoat( right, startX + positionShift, GetSpawnSpeed( ), Boat.TO_WAYPOINT);
 				startX += separation;
 			}
 		}
@@ -505,7 +505,7 @@ public class SpecialMode : Mode
 			float positionShift = Random.Range( -15, 15);
 			bool right = 1 == Random.Range( 0, 2);
 
-			world.DeployCrab( right, startX + positionShift, GetSpawnSpeed(), 0 );
+			world.DeployCrab( right, startX + positionShift, GetSpawnSpeed(), Crab.WALK );
 
 			startX += separation;
 		}
@@ -647,7 +647,7 @@ public class SpecialMode : Mode
 			// Even split of direction: Random.Range(0, 2) returns 0 or 1.
 			bool right = 0 == Random.Range( 0, 2);
 
-			world.DeployBoat( right, xPos, GetSpawnSpeed(), 1 );
+			world.DeployBoat( right, xPos, GetSpawnSpeed(), Boat.TO_WAYPOINT );
 
 		}
 	}
@@ -661,7 +661,7 @@ public class SpecialMode : Mode
 		// this isn't right but we will check if xPos is going to be valid.
 		if( xPos != 0 )
 		{
-			world.DeployCrab( right, xPos, GetSpawnSpeed(), 0 );
+			world.DeployCrab( right, xPos, GetSpawnSpeed(), Crab.WALK );
 		}
 	}
 
@@ -677,7 +677,7 @@ public class SpecialMode : Mode
 
 		for( int i = 0; i < maxFish; i++ )
 		{
-			world.DeployFish( bubble.position.x, bubble.position.y, 2);
+			world.DeployFish( bubble.position.x, bubble.position.y, Fish.SCATTER);
 		}
 	}
 
@@ -686,7 +686,7 @@ public class SpecialMode : Mode
 		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
 		
 		int depth = -Random.Range( Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
-		world.DeployBubble( 2, GetBubbleSpeed(), xPos, depth);
+		world.DeployBubble( Bubble.FISH, GetBubbleSpeed(), xPos, depth);
 	}
 
 	void StoreTapPos( Vector2 tapPos )
@@ -714,7 +714,7 @@ public class SpecialMode : Mode
 		}
 
 		// Aimed at the school's current height.
-		world.DeployShark( right, speed, 1, world.activeSchool.centre.y);
+		world.DeployShark( right, speed, Shark.ATTACK_FISH, world.activeSchool.centre.y);
 	}
 
 	void SpawnShark( float speed )
@@ -722,7 +722,7 @@ public class SpecialMode : Mode
 		// Random roll 0-10, 5/11 are moving right, the others are moving left.
 		int direction = Random.Range( 0, 11);
 		bool right = direction > 5;
-		world.DeployShark( right, speed, 1, world.activeSchool.centre.y);
+		world.DeployShark( right, speed, Shark.ATTACK_FISH, world.activeSchool.centre.y);
 	}
 
 	void TouchTutorial( float delta)
@@ -748,7 +748,7 @@ public class SpecialMode : Mode
 			xValue += Random.Range( -TOUCH_PADDING, TOUCH_PADDING);
 			yValue += Random.Range( -TOUCH_PADDING, TOUCH_PADDING);
 
-			world.DeployFinger( 1, xValue, yValue);
+			world.DeployFinger( Finger.TAPPING, xValue, yValue);
 			touchTipTimer = 0;
 		}
 		touchTipTimer += delta;
@@ -851,7 +851,7 @@ public class SpecialMode : Mode
 		{
 			nextBubbleTime = 0;
 			bubbleCount++;
-			int type = 0;
+			int type = Bubble.NORMAL;
 			// Each miss raises the special chance by 10 and each hit lowers it by 10. Hits
 			// therefore keep the rate near 30% but still happen in runs.
 			if( Random.Range( 0, 100) < specialBubbleChance )
@@ -861,12 +861,12 @@ public class SpecialMode : Mode
 					// fishCoinScale moves against the last outcome, so fish and coin bubbles tend
 					// to alternate.
 					fishCoinScale--;
-					type = 2;
+					type = Bubble.FISH;
 				}
 				else
 				{
 					fishCoinScale++;
-					type = 1;
+					type = Bubble.COIN;
 				}
 				bubbleCount = 0;
 				specialBubbleChance -= 10;
@@ -876,11 +876,11 @@ public class SpecialMode : Mode
 				specialBubbleChance += 10;
 			}
 
-			if( type == 2 )
+			if( type == Bubble.FISH )
 			{
 				world.DeployBubble( type, GetBubbleSpeed(), xPos, depth, GetBubbleFish() );
 			}
-			else if( type == 1 )
+			else if( type == Bubble.COIN )
 			{
 				world.DeployBubble( type, GetCoinCount(), GetBubbleSpeed(), xPos, depth );
 			}
@@ -946,15 +946,15 @@ public class SpecialMode : Mode
 			if( world.collisionManager.CollidingWithBubble(bubble))
 			{
 				// Spawn a fish in.
-				if( bubble.state == 2)
+				if( bubble.state == Bubble.FISH)
 				{
 					if( bubble.fishType != 0 )
 					{
-						world.DeploySpecialFish( bubble.position.x, bubble.position.y, 2, bubble.fishType);
+						world.DeploySpecialFish( bubble.position.x, bubble.position.y, Fish.SCATTER, bubble.fishType);
 					}
 					else
 					{
-						world.DeployFish(bubble.position.x, bubble.position.y, 2);
+						world.DeployFish(bubble.position.x, bubble.position.y, Fish.SCATTER);
 					}
 				}
 
@@ -1043,7 +1043,7 @@ public class SpecialMode : Mode
 		
 		for( int i = 0; i < 5; i++ )
 		{
-			world.DeployFishDrop( x, y, 6);
+			world.DeployFishDrop( x, y, Fish.FALL);
 			y += 100;
 			x += 100;
 		}
@@ -1128,7 +1128,7 @@ public class SpecialMode : Mode
 		foreach( Fish fish in perkFish )
 		{
 			// State 7 fish are skipped.
-			if( fish.state != 7 )
+			if( fish.state != Fish.EATEN )
 			{
 				fish.InstaCooldown();
 			}

@@ -35,7 +35,7 @@ public class SuctionFish : Fish
 		timeAdjust = 0;
 		wanderAngle = 0f;
 		position.Set(OFF_SCREEN, OFF_SCREEN);
-		state = 0;
+		state = IDLE;
 		
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0;
@@ -140,7 +140,7 @@ public class SuctionFish : Fish
 		for(int i = 0; i < world.enabledBubbles.Count; i++)
 		{
 			// Bubbles in state 3 are skipped, so their suction flag is left as it was.
-			if(world.enabledBubbles[i].state != 3)
+			if(world.enabledBubbles[i].state != Bubble.POP)
 			{
 				if(suctionCircle.Contains(world.enabledBubbles[i].position))
 				{
