@@ -94,8 +94,8 @@ public class BackgroundMode : Mode {
 	private float GetNextSpawnTime() { return world.time + MINIMUM_SPAWN_TIME + Random.Range(0f, SPAWN_TIME_VARIATION ); }
 	
 	private void PopulateWorld() {
-		int height = 390;
-		int width = 800;
+		int height = World.SEA_HEIGHT;
+		int width = World.WIDTH;
 		
 		for( int i = world.activeSchool.fishies.Count; i < INITIAL_FISH_COUNT; i ++ ) {
 			// Random.Range with ints excludes the top value, so this picks 0, 1 or 2, matching the
@@ -137,7 +137,7 @@ public class BackgroundMode : Mode {
 	
 	private void SpawnBubble() {
 		// Keeps the whole bubble inside the 800-wide world horizontally.
-		int xVal = Random.Range(Bubble.DIAMETER, 800 - Bubble.DIAMETER); // keep it from sticking off the sides of the world
+		int xVal = Random.Range(Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER); // keep it from sticking off the sides of the world
 		// Starts one diameter below the bottom so the bubble rises into view.
 		int yVal = -Bubble.DIAMETER;
 		world.DeployBubble( Bubble.NORMAL, (float)(BUBBLE_SPEED + Random.Range(0,BASE_SPEED)), xVal, yVal);
@@ -148,7 +148,7 @@ public class BackgroundMode : Mode {
 		int newSpeed = BASE_SPEED + Random.Range(0,100);
 		
 		// Caps the spawn height so the whole shark stays below 390.
-		float initialY = Random.Range(50f, 390f - Shark.HEIGHT);
+		float initialY = Random.Range(50f, World.SEA_HEIGHT - Shark.HEIGHT);
 		int spawnDirection = Random.Range(0, 11);
 		bool spawnedLeft = spawnDirection > 5;
 		world.DeployShark(spawnedLeft, (float)newSpeed, Shark.IDLE, initialY);

@@ -74,10 +74,10 @@ public class Boat : MovingObject {
 		if( spawnLeft ) {
 			// Spawns past the left edge, shifted by the camera offset, so the boat starts
 			// off-screen.
-			position.Set(-SPAWN_OFFSET - tfMain.cameraXOffset, 390);
+			position.Set(-SPAWN_OFFSET - tfMain.cameraXOffset, World.SEA_HEIGHT);
 		}
 		else {
-			position.Set(900, 390);
+			position.Set(900, World.SEA_HEIGHT);
 		}
 		int spriteVariant = Random.Range(0, SPRITE_VARIANT_COUNT);
 		switch( spriteVariant ) {
@@ -92,7 +92,7 @@ public class Boat : MovingObject {
 				break;
 		}
 		spawnedLeft = spawnLeft;
-		target.Set(boatTargetX, 390f);
+		target.Set(boatTargetX, World.SEA_HEIGHT);
 		maxSpeed = newSpeed;
 	}
 	

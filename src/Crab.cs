@@ -148,7 +148,7 @@ public class Crab : MovingObject {
 					StatisticsTracker.crabsDenied++;
 				}
 			}
-			target.y = 50;
+			target.y = World.SEA_FLOOR;
 			if (spawnedLeft) {
 				// Targets well beyond the screen on the side opposite the spawn, so the crab walks
 				// off.
@@ -204,7 +204,7 @@ public class Crab : MovingObject {
 		ChangeState(HAPPY);
 		this.maxSpeed = GTFO_SPEED;
 		StatisticsTracker.CrabPsyched();
-		target.y = 50;
+		target.y = World.SEA_FLOOR;
 		if (spawnedLeft) {
 			target.x = 1200;
 		} else {
@@ -227,15 +227,15 @@ public class Crab : MovingObject {
 		this.fishEaten = 0;
 		this.snapAnimating = false;
 		if (spawnLeft) {
-			position.Set(-SPAWN_OFFSET, 50);
+			position.Set(-SPAWN_OFFSET, World.SEA_FLOOR);
 		} else {
-			position.Set(800 + SPAWN_OFFSET, 50);
+			position.Set(World.WIDTH + SPAWN_OFFSET, World.SEA_FLOOR);
 		}
 		this.timeWaiting = 0;
 		// First clap comes at a random time within the first 2 seconds.
 		this.nextClapTime = Random.Range (0, 2.0f);
 		this.spawnedLeft = spawnLeft;
-		target.Set(crabTargetX, 50);
+		target.Set(crabTargetX, World.SEA_FLOOR);
 		this.maxSpeed = newSpeed;
 		this.ChangeState(newState);
 		this.sparkles.Stop();
@@ -246,7 +246,7 @@ public class Crab : MovingObject {
 	/// ATTACK.
 	/// </summary>
 	private void Fall() {
-		if (position.y < 50) {
+		if (position.y < World.SEA_FLOOR) {
 			jumped = true;
 			falling = false;
 			acceleration.Set (0, 0);
@@ -273,7 +273,7 @@ public class Crab : MovingObject {
 	private void FinishedDoubleAttack(tk2dAnimatedSprite sprite, int clipId) {
 		this.crabAnim.animationCompleteDelegate = null;
 		this.snapAnimating = false;
-		if (position.y < 50) {
+		if (position.y < World.SEA_FLOOR) {
 			ChangeState(WAIT);
 		}
 	}

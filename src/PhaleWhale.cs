@@ -58,13 +58,13 @@ public class PhaleWhale : MovingObject {
 
     private Vector2 Fall()
     {
-        if(position.y < 390.0f) {
+        if(position.y < World.SEA_HEIGHT) {
             maxSpeed = 300f;
         }
 
         // hasSplashed keeps the splash sound to one per drop; it fires 100 units above the water
         // line, at 490.
-        if(position.y < 390 + KILL_PADDING && !hasSplashed) {
+        if(position.y < World.SEA_HEIGHT + KILL_PADDING && !hasSplashed) {
             hasSplashed = true;
             tfMain.soundManager.PlayWhaleSplash();
         }

@@ -358,7 +358,7 @@ public class PufferFish : Fish
 		// Any fish above y 390 falls, except one already falling, caught, eaten or puffed up.
 		if ((state != PUFFED_UP) && (state != CAUGHT) && (state != FALL) && (state != EATEN))
 		{
-			if (position.y > 390f)
+			if (position.y > World.SEA_HEIGHT)
 			{
 				ChangeState(FALL);
 			}

@@ -263,7 +263,7 @@ public class Shark : MovingObject
 		{
 			// Right side: 0 at x=600 rising to 0.2 at x=800; left side: 0 at x=200 rising to 0.2
 			// at x=0. Negative values are clamped to 0.
-			visibility = (800f - SPAWN_RIGHT - (800f - this.position.x)) / (800f - SPAWN_RIGHT) * VISIBILITY_FACTOR;
+			visibility = (World.WIDTH - SPAWN_RIGHT - (World.WIDTH - this.position.x)) / (World.WIDTH - SPAWN_RIGHT) * VISIBILITY_FACTOR;
 		}
 		else if (this.position.x < 400f)
 		{
@@ -528,7 +528,7 @@ public class Shark : MovingObject
 		{
 			maxSpeed = nextSpeed;
 			base.ChangeState(nextState);
-			if (position.x > 800f)
+			if (position.x > World.WIDTH)
 			{
 				heading.x = -1f;
 			}
@@ -547,7 +547,7 @@ public class Shark : MovingObject
 	{
 		CalculateVisibility();
 		// Off-screen margins lie half the shark width plus 30 beyond the camera view on each side.
-		float rightMargin = tfMain.cameraXOffset + 800f + (Shark.WIDTH + 60f) / 2f;
+		float rightMargin = tfMain.cameraXOffset + World.WIDTH + (Shark.WIDTH + 60f) / 2f;
 		float leftMargin = -tfMain.cameraXOffset + (-Shark.WIDTH - 60f) / 2f;
 		if (position.x > rightMargin || position.x < leftMargin)
 		{

@@ -157,7 +157,7 @@ public class SpecialMode : Mode
 	{
 		for( int i = 0; i < world.enabledFish.Count; i++ )
 		{
-			world.enabledFish[i].SetBoundries(0, 800);
+			world.enabledFish[i].SetBoundries(0, World.WIDTH);
 		}
 	}
 
@@ -410,8 +410,8 @@ public class SpecialMode : Mode
 
 	void PopulateWorld()
 	{
-		int maxY = 390;
-		int maxX = 800;
+		int maxY = World.SEA_HEIGHT;
+		int maxX = World.WIDTH;
 
 		for( int i = world.activeSchool.fishies.Count; i < INITIAL_FISH_COUNT; i++ )
 		{
@@ -643,7 +643,7 @@ public class SpecialMode : Mode
 			// Final boat will spawn with a random position and a random direction.
 			tfMain.soundManager.PlayFogHorn();
 
-			float xPos = Random.Range( TARGET_PADDING, 800 - TARGET_PADDING );
+			float xPos = Random.Range( TARGET_PADDING, World.WIDTH - TARGET_PADDING );
 			// Even split of direction: Random.Range(0, 2) returns 0 or 1.
 			bool right = 0 == Random.Range( 0, 2);
 
@@ -655,7 +655,7 @@ public class SpecialMode : Mode
 	void SpawnCrab( )
 	{
 		// Crab will spawn with a random position and a random direction.
-		float xPos = GetSeabedPosition( Random.Range( TARGET_PADDING, 800 - TARGET_PADDING ) );
+		float xPos = GetSeabedPosition( Random.Range( TARGET_PADDING, World.WIDTH - TARGET_PADDING ) );
 		bool right = 0 == Random.Range( 0, 2);
 
 		// this isn't right but we will check if xPos is going to be valid.
@@ -683,7 +683,7 @@ public class SpecialMode : Mode
 
 	public void SpawnFishBubble( )
 	{
-		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
+		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER);
 		
 		int depth = -Random.Range( Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
 		world.DeployBubble( Bubble.FISH, GetBubbleSpeed(), xPos, depth);
@@ -841,7 +841,7 @@ public class SpecialMode : Mode
 	void UpdateBubbles( float delta )
 	{
 		nextBubbleTime += delta;
-		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
+		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER);
 		
 		int depth = -Random.Range( Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
 		
@@ -1063,7 +1063,7 @@ public class SpecialMode : Mode
 		if( Random.Range( 0, 100) > 50)
 		{
 			x = 0;
-			while( x < 800 )
+			while( x < World.WIDTH )
 			{
 				x += Random.Range( 40, 80);
 				if( !world.collisionManager.PointInsideCrabX( x))
@@ -1074,7 +1074,7 @@ public class SpecialMode : Mode
 		}
 		else
 		{
-			x = 800;
+			x = World.WIDTH;
 			while( x > 0 )
 			{
 				x -= Random.Range( 40, 80);
