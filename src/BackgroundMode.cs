@@ -100,7 +100,7 @@ public class BackgroundMode : Mode {
 		for( int i = world.activeSchool.fishies.Count; i < INITIAL_FISH_COUNT; i ++ ) {
 			// Random.Range with ints excludes the top value, so this picks 0, 1 or 2, matching the
 			// three spawn sides.
-			switch( Random.Range(0, 3) ) {
+			switch( Random.Range(0, SPAWN_DIRECTIONS) ) {
 			case SPAWN_BOTTOM:
 				// Negated so bottom spawns start below the world, up to SPAWN_PADDING under y = 0.
 				float pad = -Random.Range(0f, SPAWN_PADDING);
@@ -121,7 +121,7 @@ public class BackgroundMode : Mode {
 		// Draws 0 to 10; 6 to 10 count as left, so left is chosen five times in eleven.
 		int spawnDirection = Random.Range(0, 11);
 		bool spawnedLeft = spawnDirection > 5;
-		int newSpeed = BASE_SPEED + Random.Range(0,100);
+		int newSpeed = BASE_SPEED + Random.Range(0,SPEED_RANGE);
 		
 		if( spawnedLeft ) {
 			// Far enough past either side of the 800-wide world that the boat leaves the screen
@@ -145,7 +145,7 @@ public class BackgroundMode : Mode {
 	
 	
 	private void SpawnShark() {
-		int newSpeed = BASE_SPEED + Random.Range(0,100);
+		int newSpeed = BASE_SPEED + Random.Range(0,SPEED_RANGE);
 		
 		// Caps the spawn height so the whole shark stays below 390.
 		float initialY = Random.Range(50f, World.SEA_HEIGHT - Shark.HEIGHT);

@@ -367,8 +367,8 @@ public class Crab : MovingObject {
 	/// Within 10 units of the target x the crab settles; the bounds are exclusive.
 	/// </summary>
 	private void Walk() {
-		if (position.x > (target.x - 10)) {
-			if (position.x < (target.x + 10)) {
+		if (position.x > (target.x - TARGET_PADDING)) {
+			if (position.x < (target.x + TARGET_PADDING)) {
 				ChangeState(SETTLE);
 			} else {
 				acceleration += Arrive();

@@ -54,12 +54,12 @@ public class PufferFish : Fish
 
 		gameObject.SetActiveRecursively(false);
 		
-		maxSpeed = 200f;
-		maxAccel = 1200f;
+		maxSpeed = DEFAULT_MAX_SPEED;
+		maxAccel = DEFAULT_MAX_ACCELERATION;
 		school = null;
 		timeAdjust = 0f;
 		wanderAngle = 0f;
-		position.Set(-200f, -200f);
+		position.Set(OFF_SCREEN, OFF_SCREEN);
 		state = IDLE;
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0f;
@@ -143,8 +143,8 @@ public class PufferFish : Fish
 
 		// Tint is 173/255 red and 160/255 green; UpdateDefence raises it back to white to mark the
 		// cooldown.
-		puffedColor.r = 173 / 255f;
-		puffedColor.g = 160 / 255f;
+		puffedColor.r = PUFFED_OUT_R / 255f;
+		puffedColor.g = PUFFED_OUT_G / 255f;
 		animSprite.color = puffedColor;
 		timeSinceInflated = 0f;
 		cooldown = INFLATE_COOLDOWN;
@@ -308,8 +308,8 @@ public class PufferFish : Fish
 		// red and green, warning that deflation is near.
 		if (timeInflated > 2f)
 		{
-			puffedColor.r -= ((delta / (INFLATE_TIME - 2f)) * ((255f - 173f) / 256f));
-			puffedColor.g -= ((delta / (INFLATE_TIME - 2f)) * ((255f - 160f) / 256f));
+			puffedColor.r -= ((delta / (INFLATE_TIME - 2f)) * ((255f - PUFFED_OUT_R) / 256f));
+			puffedColor.g -= ((delta / (INFLATE_TIME - 2f)) * ((255f - PUFFED_OUT_G) / 256f));
 		}
 		
 		animSprite.color = puffedColor; 
@@ -339,8 +339,8 @@ public class PufferFish : Fish
 			// about one second and the school may inflate again.
 			if (timeSinceInflated > cooldown)
 			{
-				puffedColor.r += delta * ((255f - 173f) / 256f);
-				puffedColor.g += delta * ((255f - 160f) / 256f);
+				puffedColor.r += delta * ((255f - PUFFED_OUT_R) / 256f);
+				puffedColor.g += delta * ((255f - PUFFED_OUT_G) / 256f);
 				animSprite.color = puffedColor;
 				if (puffedColor.r > 1f)
 				{
@@ -385,7 +385,7 @@ public class PufferFish : Fish
 			acceleration = Dash();
 			break;
 		case SCATTER:
-			acceleration = Scatter(delta) * 0.2f;
+			acceleration = Scatter(delta) * SCATTER_WEIGHT;
 			break;
 		case EATEN:
 			acceleration = Eaten(delta);
@@ -401,13 +401,13 @@ public class PufferFish : Fish
 
 		if ((state != CAUGHT) && (state != FALL) && (state != EATEN) && (state != GTFO))
 		{
-			acceleration += BoundaryRepulsion() * 10f;
+			acceleration += BoundaryRepulsion() * BOUNDARY_REPULSION_WEIGHT;
 		}
 
 		if (invincible)
 		{
 			invincibleTimer += delta;
-			if (invincibleTimer > 4f)
+			if (invincibleTimer > INVINCIBLE_LIMIT)
 			{
 				invincible = false;
 			}

@@ -91,7 +91,7 @@ public class SpecialMode : Mode
 
 		// Holds at most ATTACK_QUEUE_SIZE entries; UpdateSpawns stops adding once five are
 		// waiting.
-		attackQueue = new List<int>( 5);
+		attackQueue = new List<int>( ATTACK_QUEUE_SIZE);
 
 		fishCoinScale = 50;
 		specialBubbleChance = 30;
@@ -734,13 +734,13 @@ public class SpecialMode : Mode
 			int count = 0;
 
 			// Each axis picks its larger value 2 times in 3.
-			float xValue = Random.Range( 0, 3) > 0 ? 600.0f : 200;
-			float yValue = Random.Range( 0, 3) > 0 ? 300.0f : 100;
+			float xValue = Random.Range( 0, 3) > 0 ? TUTORIAL_X_MAX : TUTORIAL_X_MIN;
+			float yValue = Random.Range( 0, 3) > 0 ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
 			// Rerolls up to 5 times to avoid the previous corner; after that a repeat is allowed.
 			while( xValue == lastFingerPos.x && yValue == lastFingerPos.y && count < 5)
 			{
-				xValue = Random.Range( 0, 3) > 0 ? 600.0f : 200;
-				yValue = Random.Range( 0, 3) > 0 ? 300.0f : 100;
+				xValue = Random.Range( 0, 3) > 0 ? TUTORIAL_X_MAX : TUTORIAL_X_MIN;
+				yValue = Random.Range( 0, 3) > 0 ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
 				count++;
 			}
 
@@ -1016,7 +1016,7 @@ public class SpecialMode : Mode
 					}
 				}
 
-				if( complexCount < 2 && world.time > 20)
+				if( complexCount < MAX_PATTERNS && world.time > 20)
 				{
 					attackType = Random.Range( ATTACK_A, ATTACK_E + 1);
 				}
@@ -1026,7 +1026,7 @@ public class SpecialMode : Mode
 				}
 			}
 
-			if( attackQueue.Count < 5 )
+			if( attackQueue.Count < ATTACK_QUEUE_SIZE )
 			{
 				attackQueue.Add( attackType );
 			}

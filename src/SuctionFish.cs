@@ -29,8 +29,8 @@ public class SuctionFish : Fish
 		// The object stays hidden until Deploy.
 		gameObject.SetActiveRecursively(false);
 
-		maxSpeed = 200;
-		maxAccel = 1200.0f;
+		maxSpeed = DEFAULT_MAX_SPEED;
+		maxAccel = DEFAULT_MAX_ACCELERATION;
 		school = null;
 		timeAdjust = 0;
 		wanderAngle = 0f;
