@@ -94,23 +94,23 @@ public class BackgroundMode : Mode {
 	private float GetNextSpawnTime() { return world.time + MINIMUM_SPAWN_TIME + Random.Range(0f, SPAWN_TIME_VARIATION ); }
 	
 	private void PopulateWorld() {
-		int height = 390;
-		int width = 800;
+		int height = World.SEA_HEIGHT;
+		int width = World.WIDTH;
 		
 		for( int i = world.activeSchool.fishies.Count; i < INITIAL_FISH_COUNT; i ++ ) {
 			// Random.Range with ints excludes the top value, so this picks 0, 1 or 2, matching the
 			// three spawn sides.
-			switch( Random.Range(0, 3) ) {
+			switch( Random.Range(0, SPAWN_DIRECTIONS) ) {
 			case SPAWN_BOTTOM:
 				// Negated so bottom spawns start below the world, up to SPAWN_PADDING under y = 0.
 				float pad = -Random.Range(0f, SPAWN_PADDING);
-				world.DeployFish(Random.Range(0, width), pad, 0);	
+				world.DeployFish(Random.Range(0, width), pad, Fish.IDLE);	
 				break;
 			case SPAWN_RIGHT:
-				world.DeployFish(width + Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), 0);	
+				world.DeployFish(width + Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), Fish.IDLE);	
 				break;
 			case SPAWN_LEFT:
-				world.DeployFish(0 - Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), 0);
+				world.DeployFish(0 - Random.Range(0f, SPAWN_PADDING), Random.Range(0, height), Fish.IDLE);
 				break;
 			}
 		}
@@ -121,7 +121,7 @@ public class BackgroundMode : Mode {
 		// Draws 0 to 10; 6 to 10 count as left, so left is chosen five times in eleven.
 		int spawnDirection = Random.Range(0, 11);
 		bool spawnedLeft = spawnDirection > 5;
-		int newSpeed = BASE_SPEED + Random.Range(0,100);
+		int newSpeed = BASE_SPEED + Random.Range(0,SPEED_RANGE);
 		
 		if( spawnedLeft ) {
 			// Far enough past either side of the 800-wide world that the boat leaves the screen
@@ -131,13 +131,13 @@ public class BackgroundMode : Mode {
 		else { 
 			boatTargetX = -400f; 
 		}
-		world.DeployBoat(true, boatTargetX, (float)newSpeed, 1);
+		world.DeployBoat(true, boatTargetX, (float)newSpeed, Boat.TO_WAYPOINT);
 		
 	}
 	
 	private void SpawnBubble() {
 		// Keeps the whole bubble inside the 800-wide world horizontally.
-		int xVal = Random.Range(Bubble.DIAMETER, 800 - Bubble.DIAMETER); // keep it from sticking off the sides of the world
+		int xVal = Random.Range(Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER); // keep it from sticking off the sides of the world
 		// Starts one diameter below the bottom so the bubble rises into view.
 		int yVal = -Bubble.DIAMETER;
 		world.DeployBubble( Bubble.NORMAL, (float)(BUBBLE_SPEED + Random.Range(0,BASE_SPEED)), xVal, yVal);
@@ -145,13 +145,13 @@ public class BackgroundMode : Mode {
 	
 	
 	private void SpawnShark() {
-		int newSpeed = BASE_SPEED + Random.Range(0,100);
+		int newSpeed = BASE_SPEED + Random.Range(0,SPEED_RANGE);
 		
 		// Caps the spawn height so the whole shark stays below 390.
-		float initialY = Random.Range(50f, 390f - Shark.HEIGHT);
+		float initialY = Random.Range(50f, World.SEA_HEIGHT - Shark.HEIGHT);
 		int spawnDirection = Random.Range(0, 11);
 		bool spawnedLeft = spawnDirection > 5;
-		world.DeployShark(spawnedLeft, (float)newSpeed, 0, initialY);
+		world.DeployShark(spawnedLeft, (float)newSpeed, Shark.IDLE, initialY);
 		
 	}
 	

@@ -122,11 +122,11 @@ public class Shark : MovingObject
 		{
 			if (child.name == "Asset-Predator-Shark-Body")
 			{
-				sharkBodyAnim = (tk2dAnimatedSprite)child.GetComponent<tk2dAnimatedSprite>();
+				sharkBodyAnim = child.GetComponent<tk2dAnimatedSprite>();
 			}
 			if (child.name == "Asset-Predator-Shark-Head")
 			{
-				sharkHeadAnim = (tk2dAnimatedSprite)child.GetComponent<tk2dAnimatedSprite>();
+				sharkHeadAnim = child.GetComponent<tk2dAnimatedSprite>();
 			}
 		}
 		gameObject.SetActiveRecursively(false);
@@ -136,8 +136,8 @@ public class Shark : MovingObject
 		visibility = 0f;
 		maxAccel = DEFAULT_MAX_ACCELERATION;
 		// Starts in ATTACK_SECTION until Deploy sets the real next state.
-		state = 2;
-		nextState = 2;
+		state = ATTACK_SECTION;
+		nextState = ATTACK_SECTION;
 		waitingTime = 0f;
 		fishAteCount = 0;
 		mouthOpen = false;
@@ -263,7 +263,7 @@ public class Shark : MovingObject
 		{
 			// Right side: 0 at x=600 rising to 0.2 at x=800; left side: 0 at x=200 rising to 0.2
 			// at x=0. Negative values are clamped to 0.
-			visibility = (800f - SPAWN_RIGHT - (800f - this.position.x)) / (800f - SPAWN_RIGHT) * VISIBILITY_FACTOR;
+			visibility = (World.WIDTH - SPAWN_RIGHT - (World.WIDTH - this.position.x)) / (World.WIDTH - SPAWN_RIGHT) * VISIBILITY_FACTOR;
 		}
 		else if (this.position.x < 400f)
 		{
@@ -317,7 +317,7 @@ public class Shark : MovingObject
 				tfMain.soundManager.PlaySharkBite();
 			}
 			fishAteCount ++;
-			fish.ChangeState(7);
+			fish.ChangeState(Fish.EATEN);
 			StatisticsTracker.FishLostToShark();
 		}
 	}
@@ -331,12 +331,12 @@ public class Shark : MovingObject
 	{
 		// Chase weight rises as the school shrinks: 45 fish give 0.02, 0 fish give 0.4, and 15
 		// fish give 0.02+0.38*(2/3)^2, about 0.19.
-		float fishesLeft = 1f - (float)world.activeSchool.fishies.Count / 45f;
+		float fishesLost = 1f - (float)world.activeSchool.fishies.Count / 45f;
 		
 		float weight = ATTACK_MAX_CHASE_WEIGHT - ATTACK_MIN_CHASE_WEIGHT;
 		
 		if (world.activeSchool.fishies.Count > 0)
-			weight *= fishesLeft * fishesLeft;
+			weight *= fishesLost * fishesLost;
 		
 		weight += ATTACK_MIN_CHASE_WEIGHT;
 		
@@ -390,9 +390,9 @@ public class Shark : MovingObject
 	
 	private Vector2 GenerateDirectionOffSet(Vector2 initialHeading)
 	{
-		float spawnOffset = 0f;
-		spawnOffset += Mathf.Atan2(initialHeading.y, initialHeading.x);
-		offSetVector.Set(Mathf.Cos(spawnOffset), Mathf.Sin(spawnOffset));
+		float headingAngle = 0f;
+		headingAngle += Mathf.Atan2(initialHeading.y, initialHeading.x);
+		offSetVector.Set(Mathf.Cos(headingAngle), Mathf.Sin(headingAngle));
 		return offSetVector;
 	}
 	
@@ -528,7 +528,7 @@ public class Shark : MovingObject
 		{
 			maxSpeed = nextSpeed;
 			base.ChangeState(nextState);
-			if (position.x > 800f)
+			if (position.x > World.WIDTH)
 			{
 				heading.x = -1f;
 			}
@@ -547,7 +547,7 @@ public class Shark : MovingObject
 	{
 		CalculateVisibility();
 		// Off-screen margins lie half the shark width plus 30 beyond the camera view on each side.
-		float rightMargin = tfMain.cameraXOffset + 800f + (Shark.WIDTH + 60f) / 2f;
+		float rightMargin = tfMain.cameraXOffset + World.WIDTH + (Shark.WIDTH + 60f) / 2f;
 		float leftMargin = -tfMain.cameraXOffset + (-Shark.WIDTH - 60f) / 2f;
 		if (position.x > rightMargin || position.x < leftMargin)
 		{
@@ -578,7 +578,7 @@ public class Shark : MovingObject
 				{
 					return y - 95f;
 				}
-				if (tempY < (float)WIDTH / 2f)
+				if (tempY < WIDTH / 2f)
 				{
 					return 30f;
 				}

@@ -91,7 +91,7 @@ public class SpecialMode : Mode
 
 		// Holds at most ATTACK_QUEUE_SIZE entries; UpdateSpawns stops adding once five are
 		// waiting.
-		attackQueue = new List<int>( 5);
+		attackQueue = new List<int>( ATTACK_QUEUE_SIZE);
 
 		fishCoinScale = 50;
 		specialBubbleChance = 30;
@@ -157,7 +157,7 @@ public class SpecialMode : Mode
 	{
 		for( int i = 0; i < world.enabledFish.Count; i++ )
 		{
-			world.enabledFish[i].SetBoundries(0, 800);
+			world.enabledFish[i].SetBoundries(0, World.WIDTH);
 		}
 	}
 
@@ -260,7 +260,7 @@ public class SpecialMode : Mode
 			// Perk fish already in play are skipped, so each perk fish is on screen at most once.
 			if( !world.enabledFish.Contains( fish))
 			{
-				world.DeploySpecialFish( x, y, 1, fish.type);
+				world.DeploySpecialFish( x, y, Fish.FLOCK, fish.type);
 				spawnCount++;
 			}
 		}
@@ -296,7 +296,7 @@ public class SpecialMode : Mode
 		{
 			// Only fish bubbles (state 2) are checked, so a perk fish cannot sit in two bubbles at
 			// once.
-			if( world.enabledBubbles[i].state == 2 && world.enabledBubbles[i].fishType == fishType )
+			if( world.enabledBubbles[i].state == Bubble.FISH && world.enabledBubbles[i].fishType == fishType )
 			{
 				return true;
 			}
@@ -326,7 +326,7 @@ public class SpecialMode : Mode
 				fish.gtfoEnabled = false;
 				fish.net = null;
 				world.activeSchool.Add( fish);
-				fish.ChangeState( 1);
+				fish.ChangeState( Fish.FLOCK);
 			}
 		}
 
@@ -410,8 +410,8 @@ public class SpecialMode : Mode
 
 	void PopulateWorld()
 	{
-		int maxY = 390;
-		int maxX = 800;
+		int maxY = World.SEA_HEIGHT;
+		int maxX = World.WIDTH;
 
 		for( int i = world.activeSchool.fishies.Count; i < INITIAL_FISH_COUNT; i++ )
 		{
@@ -463,7 +463,7 @@ public class SpecialMode : Mode
 		{
 			float positionShift = Random.Range( -15, 15);
 			bool right = 1 == Random.Range( 0, 2);
-			world.DeployShark( right, GetSpawnSpeed( ), 2, startY + positionShift );
+			world.DeployShark( right, GetSpawnSpeed( ), Shark.ATTACK_SECTION, startY + positionShift );
 			startY += separation;
 		}
 	}
@@ -483,7 +483,7 @@ public class SpecialMode : Mode
 			{
 				float positionShift = Random.Range( -15, 15);
 				bool right = 1 == Random.Range( 0, 2);
-				world.DeployBoat( right, startX + positionShift, GetSpawnSpeed( ), 1);
+				world.DeployBoat( right, startX + positionShift, GetSpawnSpeed( ), Boat.TO_WAYPOINT);
 				startX += separation;
 			}
 		}
@@ -505,7 +505,7 @@ public class SpecialMode : Mode
 			float positionShift = Random.Range( -15, 15);
 			bool right = 1 == Random.Range( 0, 2);
 
-			world.DeployCrab( right, startX + positionShift, GetSpawnSpeed(), 0 );
+			world.DeployCrab( right, startX + positionShift, GetSpawnSpeed(), Crab.WALK );
 
 			startX += separation;
 		}
@@ -643,11 +643,11 @@ public class SpecialMode : Mode
 			// Final boat will spawn with a random position and a random direction.
 			tfMain.soundManager.PlayFogHorn();
 
-			float xPos = Random.Range( TARGET_PADDING, 800 - TARGET_PADDING );
+			float xPos = Random.Range( TARGET_PADDING, World.WIDTH - TARGET_PADDING );
 			// Even split of direction: Random.Range(0, 2) returns 0 or 1.
 			bool right = 0 == Random.Range( 0, 2);
 
-			world.DeployBoat( right, xPos, GetSpawnSpeed(), 1 );
+			world.DeployBoat( right, xPos, GetSpawnSpeed(), Boat.TO_WAYPOINT );
 
 		}
 	}
@@ -655,13 +655,13 @@ public class SpecialMode : Mode
 	void SpawnCrab( )
 	{
 		// Crab will spawn with a random position and a random direction.
-		float xPos = GetSeabedPosition( Random.Range( TARGET_PADDING, 800 - TARGET_PADDING ) );
+		float xPos = GetSeabedPosition( Random.Range( TARGET_PADDING, World.WIDTH - TARGET_PADDING ) );
 		bool right = 0 == Random.Range( 0, 2);
 
 		// this isn't right but we will check if xPos is going to be valid.
 		if( xPos != 0 )
 		{
-			world.DeployCrab( right, xPos, GetSpawnSpeed(), 0 );
+			world.DeployCrab( right, xPos, GetSpawnSpeed(), Crab.WALK );
 		}
 	}
 
@@ -677,16 +677,16 @@ public class SpecialMode : Mode
 
 		for( int i = 0; i < maxFish; i++ )
 		{
-			world.DeployFish( bubble.position.x, bubble.position.y, 2);
+			world.DeployFish( bubble.position.x, bubble.position.y, Fish.SCATTER);
 		}
 	}
 
 	public void SpawnFishBubble( )
 	{
-		int maxX = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
+		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER);
 		
 		int depth = -Random.Range( Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
-		world.DeployBubble( 2, GetBubbleSpeed(), maxX, depth);
+		world.DeployBubble( Bubble.FISH, GetBubbleSpeed(), xPos, depth);
 	}
 
 	void StoreTapPos( Vector2 tapPos )
@@ -714,7 +714,7 @@ public class SpecialMode : Mode
 		}
 
 		// Aimed at the school's current height.
-		world.DeployShark( right, speed, 1, world.activeSchool.centre.y);
+		world.DeployShark( right, speed, Shark.ATTACK_FISH, world.activeSchool.centre.y);
 	}
 
 	void SpawnShark( float speed )
@@ -722,7 +722,7 @@ public class SpecialMode : Mode
 		// Random roll 0-10, 5/11 are moving right, the others are moving left.
 		int direction = Random.Range( 0, 11);
 		bool right = direction > 5;
-		world.DeployShark( right, speed, 1, world.activeSchool.centre.y);
+		world.DeployShark( right, speed, Shark.ATTACK_FISH, world.activeSchool.centre.y);
 	}
 
 	void TouchTutorial( float delta)
@@ -734,13 +734,13 @@ public class SpecialMode : Mode
 			int count = 0;
 
 			// Each axis picks its larger value 2 times in 3.
-			float xValue = Random.Range( 0, 3) > 0 ? 600.0f : 200;
-			float yValue = Random.Range( 0, 3) > 0 ? 300.0f : 100;
+			float xValue = Random.Range( 0, 3) > 0 ? TUTORIAL_X_MAX : TUTORIAL_X_MIN;
+			float yValue = Random.Range( 0, 3) > 0 ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
 			// Rerolls up to 5 times to avoid the previous corner; after that a repeat is allowed.
 			while( xValue == lastFingerPos.x && yValue == lastFingerPos.y && count < 5)
 			{
-				xValue = Random.Range( 0, 3) > 0 ? 600.0f : 200;
-				yValue = Random.Range( 0, 3) > 0 ? 300.0f : 100;
+				xValue = Random.Range( 0, 3) > 0 ? TUTORIAL_X_MAX : TUTORIAL_X_MIN;
+				yValue = Random.Range( 0, 3) > 0 ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
 				count++;
 			}
 
@@ -748,7 +748,7 @@ public class SpecialMode : Mode
 			xValue += Random.Range( -TOUCH_PADDING, TOUCH_PADDING);
 			yValue += Random.Range( -TOUCH_PADDING, TOUCH_PADDING);
 
-			world.DeployFinger( 1, xValue, yValue);
+			world.DeployFinger( Finger.TAPPING, xValue, yValue);
 			touchTipTimer = 0;
 		}
 		touchTipTimer += delta;
@@ -841,7 +841,7 @@ public class SpecialMode : Mode
 	void UpdateBubbles( float delta )
 	{
 		nextBubbleTime += delta;
-		int maxX = UnityEngine.Random.Range( Bubble.DIAMETER, 800 - Bubble.DIAMETER);
+		int xPos = UnityEngine.Random.Range( Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER);
 		
 		int depth = -Random.Range( Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
 		
@@ -851,7 +851,7 @@ public class SpecialMode : Mode
 		{
 			nextBubbleTime = 0;
 			bubbleCount++;
-			int type = 0;
+			int type = Bubble.NORMAL;
 			// Each miss raises the special chance by 10 and each hit lowers it by 10. Hits
 			// therefore keep the rate near 30% but still happen in runs.
 			if( Random.Range( 0, 100) < specialBubbleChance )
@@ -861,12 +861,12 @@ public class SpecialMode : Mode
 					// fishCoinScale moves against the last outcome, so fish and coin bubbles tend
 					// to alternate.
 					fishCoinScale--;
-					type = 2;
+					type = Bubble.FISH;
 				}
 				else
 				{
 					fishCoinScale++;
-					type = 1;
+					type = Bubble.COIN;
 				}
 				bubbleCount = 0;
 				specialBubbleChance -= 10;
@@ -876,17 +876,17 @@ public class SpecialMode : Mode
 				specialBubbleChance += 10;
 			}
 
-			if( type == 2 )
+			if( type == Bubble.FISH )
 			{
-				world.DeployBubble( type, GetBubbleSpeed(), maxX, depth, GetBubbleFish() );
+				world.DeployBubble( type, GetBubbleSpeed(), xPos, depth, GetBubbleFish() );
 			}
-			else if( type == 1 )
+			else if( type == Bubble.COIN )
 			{
-				world.DeployBubble( type, GetCoinCount(), GetBubbleSpeed(), maxX, depth );
+				world.DeployBubble( type, GetCoinCount(), GetBubbleSpeed(), xPos, depth );
 			}
 			else
 			{
-				world.DeployBubble( type, GetBubbleSpeed(), maxX, depth);
+				world.DeployBubble( type, GetBubbleSpeed(), xPos, depth);
 			}
 		}
 
@@ -904,9 +904,9 @@ public class SpecialMode : Mode
 			return 0;
 		}
 
-		int perfectSchool = (INITIAL_FISH_COUNT - world.enabledFish.Count) * 2;
+		int missingFishBonus = (INITIAL_FISH_COUNT - world.enabledFish.Count) * 2;
 		int fishChance = fishCoinScale;
-		fishChance += perfectSchool;
+		fishChance += missingFishBonus;
 		if( fishChance < 0)
 		{
 			return 0;
@@ -946,15 +946,15 @@ public class SpecialMode : Mode
 			if( world.collisionManager.CollidingWithBubble(bubble))
 			{
 				// Spawn a fish in.
-				if( bubble.state == 2)
+				if( bubble.state == Bubble.FISH)
 				{
 					if( bubble.fishType != 0 )
 					{
-						world.DeploySpecialFish( bubble.position.x, bubble.position.y, 2, bubble.fishType);
+						world.DeploySpecialFish( bubble.position.x, bubble.position.y, Fish.SCATTER, bubble.fishType);
 					}
 					else
 					{
-						world.DeployFish(bubble.position.x, bubble.position.y, 2);
+						world.DeployFish(bubble.position.x, bubble.position.y, Fish.SCATTER);
 					}
 				}
 
@@ -1016,7 +1016,7 @@ public class SpecialMode : Mode
 					}
 				}
 
-				if( complexCount < 2 && world.time > 20)
+				if( complexCount < MAX_PATTERNS && world.time > 20)
 				{
 					attackType = Random.Range( ATTACK_A, ATTACK_E + 1);
 				}
@@ -1026,7 +1026,7 @@ public class SpecialMode : Mode
 				}
 			}
 
-			if( attackQueue.Count < 5 )
+			if( attackQueue.Count < ATTACK_QUEUE_SIZE )
 			{
 				attackQueue.Add( attackType );
 			}
@@ -1043,7 +1043,7 @@ public class SpecialMode : Mode
 		
 		for( int i = 0; i < 5; i++ )
 		{
-			world.DeployFishDrop( x, y, 6);
+			world.DeployFishDrop( x, y, Fish.FALL);
 			y += 100;
 			x += 100;
 		}
@@ -1063,7 +1063,7 @@ public class SpecialMode : Mode
 		if( Random.Range( 0, 100) > 50)
 		{
 			x = 0;
-			while( x < 800 )
+			while( x < World.WIDTH )
 			{
 				x += Random.Range( 40, 80);
 				if( !world.collisionManager.PointInsideCrabX( x))
@@ -1074,7 +1074,7 @@ public class SpecialMode : Mode
 		}
 		else
 		{
-			x = 800;
+			x = World.WIDTH;
 			while( x > 0 )
 			{
 				x -= Random.Range( 40, 80);
@@ -1128,7 +1128,7 @@ public class SpecialMode : Mode
 		foreach( Fish fish in perkFish )
 		{
 			// State 7 fish are skipped.
-			if( fish.state != 7 )
+			if( fish.state != Fish.EATEN )
 			{
 				fish.InstaCooldown();
 			}
