@@ -82,7 +82,7 @@ public class Finger : MovingObject {
 			if (state == TAPPING) {
 				animSprite.Play ("tap");
 			} else if (state == DOUBLE_TAP) {
-				// The double-tap hint returns a speeding school to default before playing.
+				// The double-tap hint dashes a school that has its speed fish before playing.
 				if (world.activeSchool.speedEnabled) {
 					world.activeSchool.ChangeState(Fish.DASH);
 				}
