@@ -25,7 +25,7 @@ public class CollisionManager {
 	/// just the first.
 	/// </summary>
 	public void CatchFishInNet(Net net, List<Fish> fishies) {
-		if ((net.state == 4) && (!net.gtfo)) {
+		if ((net.state == Net.RAISING) && (!net.gtfo)) {
 			for (int i = 0; i < fishies.Count; i++) {
 				Fish fish = fishies[i];
 				if ((CanBeCaught(fish)) && (CollisionUtils.isColliding(fish.position, net.catchingArea))) {
@@ -57,21 +57,21 @@ public class CollisionManager {
 		}
 		// State 1 and any state not listed can be caught; the listed states cannot.
 		switch(fish.state) {
-		case 1:
+		case Fish.FLOCK:
 			return true;
-		case 3:
+		case Fish.CAUGHT:
 			return false;
-		case 2:
+		case Fish.SCATTER:
 			return false;
-		case 7:
+		case Fish.EATEN:
 			return false;
-		case 100:
+		case PiranhaFish.ATTACK:
 			return false;
-		case 101:
+		case PiranhaFish.FRENZY:
 			return false;
-		case 102:
+		case PiranhaFish.RETURN:
 			return false;
-		case 200:
+		case PufferFish.PUFFED_UP:
 			return false;
 		}
 		return true;
@@ -180,7 +180,7 @@ public class CollisionManager {
 			Bubble.area.x = bubble.position.x;
 			Bubble.area.y = bubble.position.y;
 			foreach (Fish fish in world.enabledFish) {
-				if ((CollisionUtils.isColliding(fish.position, Bubble.area)) && (fish.state != 7)) {
+				if ((CollisionUtils.isColliding(fish.position, Bubble.area)) && (fish.state != Fish.EATEN)) {
 					return true;
 				}
 			}
@@ -234,7 +234,7 @@ public class CollisionManager {
 	public void RemoveBubblesOutOfWater() {
 		for (int i = 0; i < world.enabledBubbles.Count; i++) {
 			Bubble bubble = world.enabledBubbles[i];
-			if ((bubble.position.y > 390) && (!bubble.popped)) {
+			if ((bubble.position.y > World.SEA_HEIGHT) && (!bubble.popped)) {
 				StatisticsTracker.BubbleLost(); 
 				bubble.Pop(false);
 			}
@@ -309,7 +309,7 @@ public class CollisionManager {
 				}
 			}
 			// The whale is removed once the petunias have dropped below y -450.
-			if (world.petunias.position.y < -450) {
+			if (world.petunias.position.y < Petunias.REMOVE_DEPTH) {
 				world.RemovePhaleWhale();
 			}
 		}

@@ -43,7 +43,7 @@ public class LayerManager {
 	private const int LAYER_FISH_THREE_LOWER = 103;
 	private const int LAYER_FISH_THREE_UPPER = 117;
 	
-	private static bool[] layers = new bool[121];
+	private static bool[] layers = new bool[LAYER_COUNT];
 	private static int fishCount = 0;
 	private static int sharkCount = 0;
 	private static int crabCount = 0;

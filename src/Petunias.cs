@@ -45,7 +45,7 @@ public class Petunias : MovingObject {
     private Vector2 Fall()
     {
         // Slows to 200 once below the water line at 390, and turns itself off below -500.
-        if(position.y < 390.0f) {
+        if(position.y < World.SEA_HEIGHT) {
             maxSpeed = 200f;
         }
 
