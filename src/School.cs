@@ -52,7 +52,7 @@ public class School
 
 	private bool demoDash;
 	
-	public School(World refWorld) : this(refWorld, 1)
+	public School(World refWorld) : this(refWorld, Fish.FLOCK)
 	{
 	}
 
@@ -100,14 +100,14 @@ public class School
 		{
 			fish = school.fishies[i];
 			// Type 0 carries no ability, so only special fish set flags here.
-			if (fish.type != 0)
+			if (fish.type != Fish.NORMAL_FISH)
 			{
 				this.AddType(fish);
 			}
 			this.fishies.Add(fish);
 			fish.school = this;
 			fish.net = null;
-			fish.ChangeState(1);
+			fish.ChangeState(Fish.FLOCK);
 			i++;
 		}
 		// The donor list is cleared only after the loop, since clearing it during iteration would
@@ -135,7 +135,7 @@ public class School
 		this.centre.Set(0f, 0f);
 		for (int i = 0; i < this.fishies.Count; i++)
 		{
-			if (!(this.fishies[i].state == 200 || this.fishies[i].state == 101))
+			if (!(this.fishies[i].state == PufferFish.PUFFED_UP || this.fishies[i].state == PiranhaFish.FRENZY))
 			{
 				this.centre += this.fishies[i].position;
 				count++;
@@ -160,7 +160,7 @@ public class School
 		this.maxSpeed = 200f;
 		switch(newState)
 		{
-		case 5:
+		case Fish.DASH:
 			// A dash (state 5) is only entered when a speed fish is held; otherwise state and fish
 			// stay unchanged.
 			if (speedEnabled)
@@ -172,7 +172,7 @@ public class School
 				state = newState;
 				switch (newState)
 				{
-				case 5:
+				case Fish.DASH:
 					dashTimeLeft = DASH_DURATION;
 					break;
 				}
@@ -187,7 +187,7 @@ public class School
 			state = newState;
 			switch (newState)
 			{
-			case 5:
+			case Fish.DASH:
 				dashTimeLeft = DASH_DURATION;
 				break;
 			}
@@ -204,7 +204,7 @@ public class School
 		dashTimeLeft -= delta;
 		if (dashTimeLeft < 0f)
 		{
-			ChangeState(1);
+			ChangeState(Fish.FLOCK);
 			return;
 		}
 		// t runs from 1 to 0. At t=1 limits are 4800 accel and 400 speed; at t=0.5 accel factor is
@@ -228,7 +228,7 @@ public class School
 			demoDash = false;
 			if (speedFish != null)
 			{
-				speedFish.ChangeState(1);
+				speedFish.ChangeState(Fish.FLOCK);
 			}
 			return;
 		}
@@ -243,27 +243,27 @@ public class School
 	{
 		switch (fish.type)
 		{
-		case 1:
+		case Fish.SPEED_FISH:
 			this.speedEnabled = true;
 			this.speedFish = (SpeedFish)fish;
 			return;
-		case 2:
+		case Fish.SUCTION_FISH:
 			this.suctionEnabled = true;
 			return;
-		case 3:
+		case Fish.MITOSIS_FISH:
 			this.mitosisEnabled = true;
 			return;
-		case 4:
+		case Fish.PIRANHA_FISH:
 			this.piranha = (PiranhaFish)fish;
 			this.attackReady = true;
 			this.piranhaEnabled = true;
 			return;
-		case 5:
+		case Fish.RAINBOW_FISH:
 			this.rainbow = (RainbowFish)fish;
             this.beamReady = true;
             this.rainbowEnabled = true;
 			return;
-		case 6:
+		case Fish.PUFFER_FISH:
 			this.puffer = (PufferFish)fish;
 			this.pufferEnabled = true;
 			this.inflateReady = true;
@@ -279,27 +279,27 @@ public class School
 	{
 		switch (fish.type)
 		{
-		case 1:
+		case Fish.SPEED_FISH:
 			this.speedEnabled = false;
 			this.speedFish = null;
 			return;
-		case 2:
+		case Fish.SUCTION_FISH:
 			this.suctionEnabled = false;
 			return;
-		case 3:
+		case Fish.MITOSIS_FISH:
 			this.mitosisEnabled = false;
 			return;
-		case 4:
+		case Fish.PIRANHA_FISH:
 			this.piranha = null;
 			this.attackReady = false;
 			this.piranhaEnabled = false;
 			return;
-		case 5:
+		case Fish.RAINBOW_FISH:
 			this.rainbow = null;
 			this.beamReady = false;
 			this.rainbowEnabled = false;
 			return;
-		case 6:
+		case Fish.PUFFER_FISH:
 			this.puffer = null;
 			this.pufferEnabled = false;
 			this.inflateReady = false;
@@ -313,7 +313,7 @@ public class School
 	/// </summary>
 	public bool PiranhaAttack(Net net)
 	{
-		if (net != null && net.position.y < 390f)
+		if (net != null && net.position.y < World.SEA_HEIGHT)
 		{
 			if (this.piranhaEnabled && this.attackReady && this.piranha != null)
 			{
@@ -365,7 +365,7 @@ public class School
 	{
 		if (this.speedEnabled && this.speedFish != null && this.speedFish.dashReady && !this.touchCircle.Contains(position))
 		{
-			this.ChangeState(5);
+			this.ChangeState(Fish.DASH);
 			return true;
 		}
 		return false;
@@ -375,7 +375,7 @@ public class School
 	{
 		if (this.speedEnabled && this.speedFish != null && this.speedFish.dashReady && !this.touchCircle.Contains(position))
 		{
-			this.speedFish.ChangeState(5);
+			this.speedFish.ChangeState(Fish.DASH);
 			dashTimeLeft = DASH_DURATION;
 			demoDash = true;
 			return true;
@@ -401,7 +401,7 @@ public class School
 		this.CalculateCentre();
 		switch (this.state)
 		{
-		case 5:
+		case Fish.DASH:
 			Dash(delta);
 			break;
 		}
