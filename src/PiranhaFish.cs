@@ -57,15 +57,15 @@ public class PiranhaFish : Fish
         this.emitter = transform.FindChild("PFX-Glistening").GetComponent<ParticleEmitter>();
 
         this.gameObject.SetActiveRecursively(false);
-        maxSpeed = 200;
-        maxAccel = 1200;
+        maxSpeed = DEFAULT_MAX_SPEED;
+        maxAccel = DEFAULT_MAX_ACCELERATION;
 
         school = null;
         timeAdjust = 0.0f;
         wanderAngle = 0.0f;
         
         position.Set(-200.0f, -200.0f);
-        state = 0;
+        state = IDLE;
 
         animSprite = this.gameObject.GetComponent<tk2dAnimatedSprite>();
 
@@ -153,7 +153,7 @@ public class PiranhaFish : Fish
     /// Stops any attack, restarts the cooldown and closes the mouth.
     /// </summary>
     public override void Drain() {
-        ChangeState(0);
+        ChangeState(IDLE);
         timeSinceAttack = 0;
         cooldown = ATTACK_COOLDOWN;
         mouthClosing = true;
@@ -344,7 +344,7 @@ public class PiranhaFish : Fish
             
         // Above the 390 water line any piranha not attacking, caught, eaten or drowning begins to
         // drown.
-        if (state != ATTACK && state != CAUGHT && state != EATEN && state != FALL && position.y > 390) {
+        if (state != ATTACK && state != CAUGHT && state != EATEN && state != FALL && position.y > World.SEA_HEIGHT) {
             ChangeState(FALL);
         }
 
@@ -390,7 +390,7 @@ public class PiranhaFish : Fish
         }
         // Only boundary repulse if not being eaten
         if (state != CAUGHT && state != FALL && state != EATEN && state != GTFO) {
-            acceleration += (BoundaryRepulsion() * 10);
+            acceleration += (BoundaryRepulsion() * BOUNDARY_REPULSION_WEIGHT);
         }
 
         UpdateAttacks(delta);

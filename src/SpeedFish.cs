@@ -39,19 +39,19 @@ public class SpeedFish : Fish
 
 		gameObject.SetActiveRecursively( false );
 
-		maxSpeed = 200.0f;
-		maxAccel = 600.0f * 2;
+		maxSpeed = DEFAULT_MAX_SPEED;
+		maxAccel = DEFAULT_MAX_ACCELERATION;
 		school = null;
 
 		timeAdjust = 0.0f;
 		wanderAngle = 0.0f;
 		position.Set( -200f, -200 );
-		state = 0;
+		state = IDLE;
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		boltAnim = gameObject.transform.Find("BoltPrefab").GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0.0f;
 		numCohesionFish = 0;
-		type = 1;
+		type = SPEED_FISH;
 
 		level = GetLevel();
 
@@ -110,7 +110,7 @@ public class SpeedFish : Fish
 	{
 		// Leaving dash state (5) starts the cooldown. This is checked before newState, so even a
 		// change from 5 back to 5 ends the dash.
-		if( state == 5)
+		if( state == DASH)
 		{
 			StatisticsTracker.Dashed();
 			timeSinceDash = 0;
@@ -122,7 +122,7 @@ public class SpeedFish : Fish
 
 			animSprite.animationCompleteDelegate = DashToNormalFinished;
 		}
-		else if( newState == 5)
+		else if( newState == DASH)
 		{
 			tfMain.soundManager.PlayFlashDash();
 
@@ -136,7 +136,7 @@ public class SpeedFish : Fish
 			
 			animSprite.animationCompleteDelegate = NormalToDashFinished;
 		}
-		else if( newState == 7)
+		else if( newState == EATEN)
 		{
 			boltAnim.Stop();
 			boltAnim.gameObject.SetActiveRecursively( false);
@@ -178,7 +178,7 @@ public class SpeedFish : Fish
 		animSprite.animationCompleteDelegate = DashToNormalFinished;
 		boltAnim.Stop();
 		boltAnim.gameObject.SetActiveRecursively( false);
-		ChangeState( 0);
+		ChangeState( IDLE);
 	}
 
 	public void FinishedBoltBarrelRoll(tk2dAnimatedSprite sprite, int clipId)
@@ -217,13 +217,13 @@ public class SpeedFish : Fish
 		base.Update( delta);
 
 		// The cooldown timer does not advance during a dash.
-		if( state != 5 && !dashReady )
+		if( state != DASH && !dashReady )
 		{
 			timeSinceDash += delta;
 		}
 
 		// The recharge waits while in state 3 or 7, even after the cooldown has run out.
-		if( timeSinceDash > cooldown && !dashReady && state != 3 && state != 7)
+		if( timeSinceDash > cooldown && !dashReady && state != CAUGHT && state != EATEN)
 		{
 			dashReady = true;	
 			boltAnim.gameObject.SetActiveRecursively( true );
@@ -265,7 +265,7 @@ public class SpeedFish : Fish
 	{
 		// Only acts while recharging, so a pearl used during a dash or while ready has no effect
 		// and is not counted.
-		if( state != 5 && !dashReady && state != 7)
+		if( state != DASH && !dashReady && state != EATEN)
 		{
 			base.InstaCooldown();
 			StatisticsTracker.pearlEffectiveUse++;
