@@ -578,7 +578,7 @@ public class Fish : MovingObject
 		int maxDec, minDec;
 		// Targets below y = 390 use the tighter fall radii and a 1-unit jump radius, so
 		// backupDampen is effectively 1 unless the fish is on the target.
-		if(world.target.y < 390)
+		if(world.target.y < World.SEA_HEIGHT)
 		{
 			maxDec = FALL_SLOWDOWN_OUTER_RADIUS;
 			minDec = FALL_SLOWDOWN_INNER_RADIUS;
@@ -687,7 +687,7 @@ public class Fish : MovingObject
 		// Boundaries return to 0..800 on every deploy.
 		gtfoEnabled = false;	
         leftBoundry = 0;
-        rightBoundry = 800;
+        rightBoundry = World.WIDTH;
 	}
 	
 	protected Vector2 Eaten(float delta)
@@ -712,7 +712,7 @@ public class Fish : MovingObject
 		
 		// Falling ends once the fish drops below y = 390 and it rejoins the school's state, or
 		// leaves if gtfoEnabled. Otherwise it is pulled straight down.
-		if(position.y < 390f)
+		if(position.y < World.SEA_HEIGHT)
 		{
 			if(gtfoEnabled)
 			{
@@ -807,7 +807,7 @@ public class Fish : MovingObject
 		float destX = -800f;
 		// Fish above y = 390 exit at height 50 instead of their current height. The exit x is
 		// -800.
-		float destY = position.y > 390f ? EFFECTIVE_BOUNDARY_PADDING : position.y;
+		float destY = position.y > World.SEA_HEIGHT ? EFFECTIVE_BOUNDARY_PADDING : position.y;
 		gtfoEnabled = true;
 		gtfoTarget.Set(destX, destY);
 		school.Remove(this);
@@ -909,7 +909,7 @@ public class Fish : MovingObject
     public override void Update(float delta)
     {
 		// Any fish above y = 390 starts falling unless it is caught, already falling or eaten.
-		if(state != CAUGHT && state != FALL && state != EATEN && position.y > 390f)
+		if(state != CAUGHT && state != FALL && state != EATEN && position.y > World.SEA_HEIGHT)
 		{
 			ChangeState(FALL);
 		}
@@ -1063,9 +1063,9 @@ public class Fish : MovingObject
 		}
 		else
 		{
-			float period = 2f;
+			float amplitude = 2f;
 			float cosTime = eatenPositionX + position.y * 0.1f;
-			position.x += period * Mathf.Sin(cosTime) * 0.7f * 80f * delta;
+			position.x += amplitude * Mathf.Sin(cosTime) * 0.7f * 80f * delta;
 			angle = Mathf.Cos(cosTime) * Mathf.Rad2Deg;
 	        position += velocity * delta;
 	        temp3 = (Vector3) position;
