@@ -275,18 +275,18 @@ public class Fish : MovingObject
 	{
 		float minRadiusSq = minRadOfEffect * minRadOfEffect;
 		float maxRadiusSq = maxRadOfEffect * maxRadOfEffect;
-		float boxDist;
+		float distanceSq;
 		
 		lowForce.Set (0, 0);
 		foreach(Fish otherFish in school.fishies)
 		{
 			if(this != otherFish)
 			{
-				boxDist = Vector2.Distance(position, otherFish.position);
-				boxDist *= boxDist;
+				distanceSq = Vector2.Distance(position, otherFish.position);
+				distanceSq *= distanceSq;
 				// Bounds are compared squared, which avoids a square root per test. Both bounds
 				// are exclusive.
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					lowForce += otherFish.velocity.normalized;
 				}
@@ -304,7 +304,7 @@ public class Fish : MovingObject
 	protected void DoEverythingEver()
 	{
 		float distance;
-		float boxDist;
+		float distanceSq;
 		int numTargets = 0;
 		
 		alignmentForce.Set(0f, 0f);
@@ -319,12 +319,12 @@ public class Fish : MovingObject
 			if(this != otherFish)
 			{
 				distance = Vector2.Distance(position, otherFish.position);
-				boxDist = distance * distance;
+				distanceSq = distance * distance;
 				
 				// Alignment calculations
 				float minRadiusSq = FLOCK_ALIGNMENT_MIN_RADIUS * FLOCK_ALIGNMENT_MIN_RADIUS;
 				float maxRadiusSq = FLOCK_ALIGNMENT_MAX_RADIUS * FLOCK_ALIGNMENT_MAX_RADIUS;
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{				
 					alignmentForce += otherFish.velocity.normalized;
 				}
@@ -339,7 +339,7 @@ public class Fish : MovingObject
 				// Inner Separation calculations
 				minRadiusSq = (FLOCK_INNER_SEPARATION_MIN_RADIUS * FLOCK_INNER_SEPARATION_MIN_RADIUS);
 				maxRadiusSq = (FLOCK_INNER_SEPARATION_MAX_RADIUS * FLOCK_INNER_SEPARATION_MAX_RADIUS);
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					temp = (position - otherFish.position).normalized;
 					innerSeparationForce += temp;
@@ -348,7 +348,7 @@ public class Fish : MovingObject
 				// Outer Separation calculations
 				minRadiusSq = (FLOCK_OUTER_SEPARATION_MIN_RADIUS * FLOCK_OUTER_SEPARATION_MIN_RADIUS);
 				maxRadiusSq = (FLOCK_OUTER_SEPARATION_MAX_RADIUS * FLOCK_OUTER_SEPARATION_MAX_RADIUS);
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					temp = (position - otherFish.position).normalized;
 					outerSeparationForce += temp;
@@ -883,16 +883,16 @@ public class Fish : MovingObject
 	{
 		float minRadiusSq = minRadOfEffect * minRadOfEffect;
 		float maxRadiusSq = maxRadOfEffect * maxRadOfEffect;
-		float boxDist;
+		float distanceSq;
 		
 		lowForce.Set(0, 0);
 		foreach(Fish otherFish in school.fishies)
 		{
 			if(otherFish != this)
 			{
-				boxDist = Vector2.Distance(position, otherFish.position);
-				boxDist *= boxDist;
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				distanceSq = Vector2.Distance(position, otherFish.position);
+				distanceSq *= distanceSq;
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					temp = (position - otherFish.position).normalized;
 					lowForce += temp;
