@@ -243,8 +243,8 @@ public class NormalMode : Mode {
     /// they swim in.
     /// </summary>
     private void PopulateWorld() {
-        int height = 390;
-        int width = 800;
+        int height = World.SEA_HEIGHT;
+        int width = World.WIDTH;
 
         for (int i = world.activeSchool.fishies.Count; i < INITIAL_FISH_COUNT; i++) {
             // Range with ints excludes the top value, so the result is 0, 1 or 2 and the default
@@ -435,13 +435,13 @@ public class NormalMode : Mode {
 	}
 
     private void SpawnBoat() {
-        float x = (UnityEngine.Random.Range(TARGET_PADDING, 800 - TARGET_PADDING));
+        float x = (UnityEngine.Random.Range(TARGET_PADDING, World.WIDTH - TARGET_PADDING));
 		bool goingUp = (0 == UnityEngine.Random.Range(0, 2));
 		world.DeployBoat(goingUp, x, GetSpawnSpeed(), Boat.TO_WAYPOINT);
     }
 
     private void SpawnCrab() {
-        float x = (UnityEngine.Random.Range(TARGET_PADDING, 800 - TARGET_PADDING));
+        float x = (UnityEngine.Random.Range(TARGET_PADDING, World.WIDTH - TARGET_PADDING));
         bool goingUp = (0 == UnityEngine.Random.Range(0, 2));
         world.DeployCrab(goingUp, x, GetSpawnSpeed(), Crab.WALK);
     }
@@ -456,7 +456,7 @@ public class NormalMode : Mode {
     }
 
     public void SpawnFishBubble() {
-        float x = UnityEngine.Random.Range(Bubble.DIAMETER, 800 - Bubble.DIAMETER );
+        float x = UnityEngine.Random.Range(Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER );
         // Starts below the visible area, between one diameter and BUBBLE_SPAWN_DEPTH down.
         float y = -UnityEngine.Random.Range(Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
         world.DeployBubble(Bubble.FISH, GetBubbleSpeed(), (int)x, (int)y);
@@ -470,7 +470,7 @@ public class NormalMode : Mode {
         // Aims the shark at the school's current height.
         world.DeployShark(goingLeft,
                           GetSpawnSpeed(),
-                          1,
+                          Shark.ATTACK_FISH,
                           world.activeSchool.centre.y);
     }
 
