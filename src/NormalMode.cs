@@ -377,19 +377,19 @@ public class NormalMode : Mode {
         int s = world.enabledSharks.Count;
         int b = world.enabledBoats.Count;
 
-        int a = UnityEngine.Random.Range(0, 3);
+        int choice = UnityEngine.Random.Range(0, 3);
 
         if (c < s && c < b) {
-            a = 0;
+            choice = 0;
         }
         else if (s < c && s < b) {
-            a = 1;
+            choice = 1;
         }
         else if (b < c && b < s) {
-            a = 2;
+            choice = 2;
         }
           
-        switch (a) {
+        switch (choice) {
             case 0:
                 SpawnCrab();
                 break;
@@ -465,8 +465,7 @@ public class NormalMode : Mode {
 
     private void SpawnShark() {
         // 0..10 inclusive, so goingLeft is true for 5 of the 11 values.
-        int a = UnityEngine.Random.Range(0, 11);
-        bool goingLeft = (a>5);
+        bool goingLeft = (UnityEngine.Random.Range(0, 11) > 5);
         // Aims the shark at the school's current height.
         world.DeployShark(goingLeft,
                           GetSpawnSpeed(),
@@ -481,14 +480,14 @@ public class NormalMode : Mode {
     private void TouchTutorial(float delta) {
         if(touchTipTimer > NEXT_TOUCH_TIME) {
             touchCount++;
-            int a = 0;
+            int redraws = 0;
             float x = UnityEngine.Random.Range(0, 3) > 0 ? TUTORIAL_X_MAX : TUTORIAL_X_MIN;
             float y = UnityEngine.Random.Range(0, 3) > 0 ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
 
             // Up to five redraws to avoid reusing the previous corner; after that a repeat is
             // accepted.
-            while(x == lastFingerPos.x && y == lastFingerPos.y && a < 5) {
-                a++;
+            while(x == lastFingerPos.x && y == lastFingerPos.y && redraws < 5) {
+                redraws++;
                 x = UnityEngine.Random.Range(0, 3) > 0 ? TUTORIAL_X_MAX : TUTORIAL_X_MIN;
                 y = UnityEngine.Random.Range(0, 3) > 0 ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
             }
@@ -558,15 +557,15 @@ public class NormalMode : Mode {
     private void UpdateAttacks() {
 
 
-        int i = world.enabledBoats.Count + world.enabledSharks.Count + world.enabledCrabs.Count;
-        if (i < GetMaxOnScreen()) {
+        int liveCount = world.enabledBoats.Count + world.enabledSharks.Count + world.enabledCrabs.Count;
+        if (liveCount < GetMaxOnScreen()) {
             // Indexes the front without checking the count; the only shown caller adds an entry
             // just before calling.
             if (attackQueue[0] == ATTACK_RANDOM) {
                 RandomAttack();
                 attackQueue.RemoveAt(0);
             }
-            else if (i <= 2 + Mathf.Floor(GetMaxOnScreen()/3)) {
+            else if (liveCount <= 2 + Mathf.Floor(GetMaxOnScreen()/3)) {
                 switch (attackQueue[0]) {
                     case ATTACK_A:
                         PatternA();
