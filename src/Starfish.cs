@@ -34,7 +34,7 @@ public class Starfish : MovingObject
 	private Crab targetCrab;
 	private Net targetNet;
 
-	private float n;
+	private float phase;
 	
 	public Starfish (World refWorld, int layer, StarfishShield shield) : base (refWorld, layer)
 	{
@@ -82,9 +82,9 @@ public class Starfish : MovingObject
 	// call this every time the number of starfish changes & not in update
 	public void CalculateN (float offsetDegrees)
 	{
-		// n is the starfish's phase on the circle, in radians; the shield spaces the phases
+		// phase is the starfish's place on the circle, in radians; the shield spaces the phases
 		// evenly, e.g. 9 starfish 40 degrees apart.
-		n = Mathf.Deg2Rad * offsetDegrees;
+		phase = Mathf.Deg2Rad * offsetDegrees;
 	}
 	
 	Color color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
@@ -182,14 +182,14 @@ public class Starfish : MovingObject
 		float angleWeight = r * (StarfishControl.deltaAngleWeight1);
 
 		maxSpeed = r * (StarfishControl.maxSpeedWeight1);
-		n += Mathf.Deg2Rad * (angleWeight * delta);
-		if (n > 2 * Mathf.PI)
+		phase += Mathf.Deg2Rad * (angleWeight * delta);
+		if (phase > 2 * Mathf.PI)
 		{
-			n -= 2 * Mathf.PI;
+			phase -= 2 * Mathf.PI;
 		}
 
-		float circleX = tX + r * Mathf.Cos (n);
-		float circleY = tY + r * Mathf.Sin (n);
+		float circleX = tX + r * Mathf.Cos (phase);
+		float circleY = tY + r * Mathf.Sin (phase);
 		MovingObject.temp.Set (circleX, circleY);
 		return Arrive (temp, r);
 	}
