@@ -275,18 +275,18 @@ public class Fish : MovingObject
 	{
 		float minRadiusSq = minRadOfEffect * minRadOfEffect;
 		float maxRadiusSq = maxRadOfEffect * maxRadOfEffect;
-		float boxDist;
+		float distanceSq;
 		
 		lowForce.Set (0, 0);
 		foreach(Fish otherFish in school.fishies)
 		{
 			if(this != otherFish)
 			{
-				boxDist = Vector2.Distance(position, otherFish.position);
-				boxDist *= boxDist;
+				distanceSq = Vector2.Distance(position, otherFish.position);
+				distanceSq *= distanceSq;
 				// Bounds are compared squared, which avoids a square root per test. Both bounds
 				// are exclusive.
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					lowForce += otherFish.velocity.normalized;
 				}
@@ -304,7 +304,7 @@ public class Fish : MovingObject
 	protected void DoEverythingEver()
 	{
 		float distance;
-		float boxDist;
+		float distanceSq;
 		int numTargets = 0;
 		
 		alignmentForce.Set(0f, 0f);
@@ -319,12 +319,12 @@ public class Fish : MovingObject
 			if(this != otherFish)
 			{
 				distance = Vector2.Distance(position, otherFish.position);
-				boxDist = distance * distance;
+				distanceSq = distance * distance;
 				
 				// Alignment calculations
 				float minRadiusSq = FLOCK_ALIGNMENT_MIN_RADIUS * FLOCK_ALIGNMENT_MIN_RADIUS;
 				float maxRadiusSq = FLOCK_ALIGNMENT_MAX_RADIUS * FLOCK_ALIGNMENT_MAX_RADIUS;
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{				
 					alignmentForce += otherFish.velocity.normalized;
 				}
@@ -339,7 +339,7 @@ public class Fish : MovingObject
 				// Inner Separation calculations
 				minRadiusSq = (FLOCK_INNER_SEPARATION_MIN_RADIUS * FLOCK_INNER_SEPARATION_MIN_RADIUS);
 				maxRadiusSq = (FLOCK_INNER_SEPARATION_MAX_RADIUS * FLOCK_INNER_SEPARATION_MAX_RADIUS);
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					temp = (position - otherFish.position).normalized;
 					innerSeparationForce += temp;
@@ -348,7 +348,7 @@ public class Fish : MovingObject
 				// Outer Separation calculations
 				minRadiusSq = (FLOCK_OUTER_SEPARATION_MIN_RADIUS * FLOCK_OUTER_SEPARATION_MIN_RADIUS);
 				maxRadiusSq = (FLOCK_OUTER_SEPARATION_MAX_RADIUS * FLOCK_OUTER_SEPARATION_MAX_RADIUS);
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					temp = (position - otherFish.position).normalized;
 					outerSeparationForce += temp;
@@ -578,7 +578,7 @@ public class Fish : MovingObject
 		int maxDec, minDec;
 		// Targets below y = 390 use the tighter fall radii and a 1-unit jump radius, so
 		// backupDampen is effectively 1 unless the fish is on the target.
-		if(world.target.y < 390)
+		if(world.target.y < World.SEA_HEIGHT)
 		{
 			maxDec = FALL_SLOWDOWN_OUTER_RADIUS;
 			minDec = FALL_SLOWDOWN_INNER_RADIUS;
@@ -687,7 +687,7 @@ public class Fish : MovingObject
 		// Boundaries return to 0..800 on every deploy.
 		gtfoEnabled = false;	
         leftBoundry = 0;
-        rightBoundry = 800;
+        rightBoundry = World.WIDTH;
 	}
 	
 	protected Vector2 Eaten(float delta)
@@ -712,7 +712,7 @@ public class Fish : MovingObject
 		
 		// Falling ends once the fish drops below y = 390 and it rejoins the school's state, or
 		// leaves if gtfoEnabled. Otherwise it is pulled straight down.
-		if(position.y < 390f)
+		if(position.y < World.SEA_HEIGHT)
 		{
 			if(gtfoEnabled)
 			{
@@ -807,7 +807,7 @@ public class Fish : MovingObject
 		float destX = -800f;
 		// Fish above y = 390 exit at height 50 instead of their current height. The exit x is
 		// -800.
-		float destY = position.y > 390f ? EFFECTIVE_BOUNDARY_PADDING : position.y;
+		float destY = position.y > World.SEA_HEIGHT ? EFFECTIVE_BOUNDARY_PADDING : position.y;
 		gtfoEnabled = true;
 		gtfoTarget.Set(destX, destY);
 		school.Remove(this);
@@ -883,16 +883,16 @@ public class Fish : MovingObject
 	{
 		float minRadiusSq = minRadOfEffect * minRadOfEffect;
 		float maxRadiusSq = maxRadOfEffect * maxRadOfEffect;
-		float boxDist;
+		float distanceSq;
 		
 		lowForce.Set(0, 0);
 		foreach(Fish otherFish in school.fishies)
 		{
 			if(otherFish != this)
 			{
-				boxDist = Vector2.Distance(position, otherFish.position);
-				boxDist *= boxDist;
-				if(boxDist > minRadiusSq && boxDist < maxRadiusSq)
+				distanceSq = Vector2.Distance(position, otherFish.position);
+				distanceSq *= distanceSq;
+				if(distanceSq > minRadiusSq && distanceSq < maxRadiusSq)
 				{
 					temp = (position - otherFish.position).normalized;
 					lowForce += temp;
@@ -909,7 +909,7 @@ public class Fish : MovingObject
     public override void Update(float delta)
     {
 		// Any fish above y = 390 starts falling unless it is caught, already falling or eaten.
-		if(state != CAUGHT && state != FALL && state != EATEN && position.y > 390f)
+		if(state != CAUGHT && state != FALL && state != EATEN && position.y > World.SEA_HEIGHT)
 		{
 			ChangeState(FALL);
 		}
@@ -1063,9 +1063,9 @@ public class Fish : MovingObject
 		}
 		else
 		{
-			float period = 2f;
+			float amplitude = 2f;
 			float cosTime = eatenPositionX + position.y * 0.1f;
-			position.x += period * Mathf.Sin(cosTime) * 0.7f * 80f * delta;
+			position.x += amplitude * Mathf.Sin(cosTime) * 0.7f * 80f * delta;
 			angle = Mathf.Cos(cosTime) * Mathf.Rad2Deg;
 	        position += velocity * delta;
 	        temp3 = (Vector3) position;
