@@ -9,7 +9,7 @@ public class CollisionUtils {
 		return circle.Contains(point.x, point.y);
 	}
 
-	public static bool isColling(Vector2 point, Square square) {
+	public static bool isColliding(Vector2 point, Square square) {
 		return square.Contains(point.x, point.y);
 	}
 

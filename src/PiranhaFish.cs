@@ -12,7 +12,7 @@ public class PiranhaFish : Fish
     protected const int IDLE_MAX_SPEED = 80;
 
     protected const int ATTACK_MAX_SPEED = 600;
-    protected const int ATTACK_MAX_ACCLERATION = 10000;
+    protected const int ATTACK_MAX_ACCELERATION = 10000;
 
     /// <summary>
     /// The animation names are static and shared, so changing SWIM_ANIM changes the idle clip for
@@ -224,7 +224,7 @@ public class PiranhaFish : Fish
         state = GTFO;
         gtfoTarget.Set(-100, position.y);
         attacking = false;
-        maxAccel = ATTACK_MAX_ACCLERATION;
+        maxAccel = ATTACK_MAX_ACCELERATION;
         maxSpeed = ATTACK_MAX_SPEED;
         school.Remove(this);
     }
@@ -237,7 +237,7 @@ public class PiranhaFish : Fish
             if (newState == ATTACK)  {
                 tfMain.soundManager.PlayPiranhaDash();
                 this.state = newState;
-                maxAccel = ATTACK_MAX_ACCLERATION;
+                maxAccel = ATTACK_MAX_ACCELERATION;
                 maxSpeed = ATTACK_MAX_SPEED;
             }
             else {

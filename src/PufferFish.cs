@@ -203,7 +203,7 @@ public class PufferFish : Fish
 			inflated = true;
 			animSprite.Play("inflate");
 			animSprite.animationCompleteDelegate = FinishedInflate;
-			tfMain.soundManager.PlayPufferInlfate();
+			tfMain.soundManager.PlayPufferInflate();
 		}
 	}
 
@@ -322,7 +322,7 @@ public class PufferFish : Fish
 
 			deflating = true;
 			animSprite.Play("deflate");
-			tfMain.soundManager.PlayPufferInlfate();
+			tfMain.soundManager.PlayPufferInflate();
 			animSprite.animationCompleteDelegate = FinishedDeflate;
 		}
 

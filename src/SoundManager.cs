@@ -327,11 +327,11 @@ public class SoundManager : MonoBehaviour {
 		soundSource.PlayOneShot(ropeTwang);
 	}
 	
-	public void PlayPufferInlfate() {
+	public void PlayPufferInflate() {
 		soundSource.PlayOneShot(pufferInflate);
 	}
 	
-	public void PlayPufferDelfate() {
+	public void PlayPufferDeflate() {
 		soundSource.PlayOneShot(pufferDeflate);
 	}
 	

@@ -1118,7 +1118,7 @@ public class SpecialMode : Mode
 			break;
 		}
 		// Called for every id, including ids that match no case.
-		StatisticsTracker.ReportConsumbaleUsed( itemId );
+		StatisticsTracker.ReportConsumableUsed( itemId );
 	}
 
 	void InstaCooldown( )

@@ -367,7 +367,7 @@ public class StatisticsTracker
 	/// <summary>
 	/// Consumable ids are mapped to analytics names; any other id reports as "None".
 	/// </summary>
-	public static void ReportConsumbaleUsed (int itemId)
+	public static void ReportConsumableUsed (int itemId)
 	{
 		string itemName;
 		switch (itemId) 
