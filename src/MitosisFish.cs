@@ -69,7 +69,7 @@ public class MitosisFish : Fish {
 		wanderAngle 	= 0f;
 		position 		= new Vector2(-200f, -200f);
 		
-		state 			= 0;
+		state 			= IDLE;
 		
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		splitting = false;
@@ -80,7 +80,7 @@ public class MitosisFish : Fish {
 		scatterTime = 0f;
 		numCohesionFish = 0;
 		
-		type = 3;
+		type = MITOSIS_FISH;
 		
 		timeSinceSplit = 0f;
 		
@@ -115,7 +115,7 @@ public class MitosisFish : Fish {
 		}
 	}
 	
-	private void FinishedSplit(tk2dAnimatedSprite sprite, tk2dSpriteAnimationClip clipId, tk2dSpriteAnimationFrame frame, int something) {
+	private void FinishedSplit(tk2dAnimatedSprite sprite, tk2dSpriteAnimationClip clip, tk2dSpriteAnimationFrame frame, int frameNum) {
 		world.DeployFish(animSpriteSpawn.transform.position.x, animSpriteSpawn.transform.position.y, state);
 		
 		// last achievement check
@@ -128,7 +128,7 @@ public class MitosisFish : Fish {
 	public override void Update(float delta) {
 		base.Update(delta);
 		
-		if (state != 3 &&
+		if (state != CAUGHT &&
 			tfMain.currentMode.tutorialFinished) {
 			Split(delta);
 		}
@@ -137,7 +137,7 @@ public class MitosisFish : Fish {
 	// pearl upgraded instant cooldown
 	public override void InstaCooldown() {
 		if (splitting == false &&
-			state != 7) {
+			state != EATEN) {
 			base.InstaCooldown();
 			
 			timeSinceSplit = 0f;
