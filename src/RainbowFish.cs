@@ -80,8 +80,8 @@ public class RainbowFish : Fish
 	    gameObject = (GameObject)Object.Instantiate(Resources.Load("Asset-Fish-Rainbow"));
 		transform = gameObject.transform;
 
-		beam = (LineRenderer)transform.FindChild("Asset-Fish-Rainbow-Beam").GetComponent<LineRenderer>();
-		rainbow = (LineRenderer)transform.FindChild("Asset-Fish-Rainbow-Rainbow").GetComponent<LineRenderer>();
+		beam = transform.FindChild("Asset-Fish-Rainbow-Beam").GetComponent<LineRenderer>();
+		rainbow = transform.FindChild("Asset-Fish-Rainbow-Rainbow").GetComponent<LineRenderer>();
 		beam.SetVertexCount(2);
 		// 11 vertices sample the curve at t = 0, 0.1 ... 1.
 		rainbow.SetVertexCount(11);
@@ -104,15 +104,15 @@ public class RainbowFish : Fish
 		animSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		scatterTime = 0f;
 		numCohesionFish = 0;
-		type = 5;
+		type = RAINBOW_FISH;
 		level = GetLevel();
 		temp.Set(-200f, -200f);
-		dorsel = (TrailRenderer)gameObject.transform.Find("Asset-Fish-Rainbow-Dorsal").GetComponent<TrailRenderer>();
-		tail = (TrailRenderer)gameObject.transform.Find("Asset-Fish-Rainbow-Tail").GetComponent<TrailRenderer>();
+		dorsel = gameObject.transform.Find("Asset-Fish-Rainbow-Dorsal").GetComponent<TrailRenderer>();
+		tail = gameObject.transform.Find("Asset-Fish-Rainbow-Tail").GetComponent<TrailRenderer>();
 		tailTransform = tail.gameObject.transform;
 		enabledCooldowns = new List<Fish>(2);
 		
-		pearl = (tk2dAnimatedSprite)gameObject.transform.Find("Asset-Item-Pearl").GetComponent<tk2dAnimatedSprite>();
+		pearl = gameObject.transform.Find("Asset-Item-Pearl").GetComponent<tk2dAnimatedSprite>();
 		pearl.color = Color.clear;
 	}
 
