@@ -124,10 +124,10 @@ public class Net : MovingObject
 		this.transform = this.gameObject.transform;
 		// Starts hidden; DropNet activates it.
 		this.gameObject.SetActiveRecursively(false);
-		this.catchingArea = new Circle(Net.relativeCatchingAreaPosition.x, Net.relativeCatchingAreaPosition.y, 30);
+		this.catchingArea = new Circle(Net.relativeCatchingAreaPosition.x, Net.relativeCatchingAreaPosition.y, Net.MAX_CATCHING_AREA_RADIUS);
 		this.collisionArea = new Circle(0f, 0f, 30);
-		this.maxAccel = 600f;
-		this.ChangeState(0);
+		this.maxAccel = Net.MAX_ACCELERATION;
+		this.ChangeState(Net.IDLE);
 		this.speed = 0f;
 		this.school = new School(refWorld, 3);
 		this.gtfo = false;
@@ -143,7 +143,7 @@ public class Net : MovingObject
 		this.rope = this.gameObject.AddComponent<NetRope>();
 		this.rope.root.Set(this.rope.root.x, this.rope.root.y, (float)layer);
 		this.ResetRope();
-		this.prevState = 0;
+		this.prevState = Net.IDLE;
 		this.animMesh = this.gameObject.GetComponent<MeshRenderer>();
 	}
 
@@ -153,8 +153,8 @@ public class Net : MovingObject
 	/// </summary>
 	private Vector2 Arrive()
 	{
-		float num = Vector2.Distance(this.target, this.position);
-		this.speed = num / 1.1f;
+		float distance = Vector2.Distance(this.target, this.position);
+		this.speed = distance / Net.DECEL_RATE;
 		this.speed *= this.fishSlowDown;
 		if (this.speed > this.maxSpeed)
 		{
@@ -168,7 +168,7 @@ public class Net : MovingObject
 		if (fish.net == null && !this.starfished)
 		{
 			fish.net = this;
-			fish.ChangeState(3);
+			fish.ChangeState(Fish.CAUGHT);
 			// Each caught fish slows the net by 0.05, stopping once the factor is at or below 0.2,
 			// so it never goes much below 0.2.
 			if (this.fishSlowDown > 0.2f)
@@ -183,7 +183,7 @@ public class Net : MovingObject
 	/// </summary>
 	public override void ChangeState(int newState)
 	{
-		if (this.state != 7)
+		if (this.state != Net.DESTROYED)
 		{
 			base.ChangeState(newState);
 		}
@@ -194,14 +194,14 @@ public class Net : MovingObject
 		// prevState must be saved before switching to 7, since Destroyed picks the animation from
 		// it.
 		this.prevState = this.state;
-		if (this.state == 4)
+		if (this.state == Net.RAISING)
 		{
 			this.isFinishedOpen = true;
 			this.hasDropped = false;
 		}
 		StatisticsTracker.NetDestroyed();
 		this.target.y = 0f;
-		this.ChangeState(7);
+		this.ChangeState(Net.DESTROYED);
 		// The anchor is the bottom edge of the sprite plus 2 units; Destroyed then raises it by 2
 		// per frame toward 390.
 		this.destroyedAnchor.y = this.position.y - this.animMesh.bounds.size.y * 0.5f + 2f;
@@ -228,7 +228,7 @@ public class Net : MovingObject
 			if (this.position.y < 70f && this.isFinishedOpen && !this.hasDropped)
 			{
 				this.hasDropped = true;
-				if (this.prevState == 4)
+				if (this.prevState == Net.RAISING)
 				{
 					this.animSprite.Play("netRaisingReversed");
 				}
@@ -240,7 +240,7 @@ public class Net : MovingObject
 				this.isFinishedOpen = false;
 				this.target.y = this.target.y - 50f;
 			}
-			else if (this.destroyedAnchor.y > 390f && this.position.y < 70f)
+			else if (this.destroyedAnchor.y > World.SEA_HEIGHT && this.position.y < 70f)
 			{
 				this.color.a = this.color.a - delta;
 				this.animSprite.color = this.color;
@@ -248,7 +248,7 @@ public class Net : MovingObject
 		}
 		// Once the anchor passes 390 the rope is hidden; removal then waits until alpha has gone
 		// below zero and any open animation has finished.
-		if (this.destroyedAnchor.y < 390f)
+		if (this.destroyedAnchor.y < World.SEA_HEIGHT)
 		{
 			this.destroyedAnchor.y = this.destroyedAnchor.y + 2f;
 		}
@@ -268,7 +268,7 @@ public class Net : MovingObject
 		this.fishSlowDown = 1f;
 		this.velocity.Set(0f, 0f);
 		this.acceleration.Set(0f, 0f);
-		this.ChangeState(6);
+		this.ChangeState(Net.DRAGGING);
 		this.target.Set(newTarget.x, newTarget.y);
 		this.maxSpeed = newMaxSpeed;
 		this.ResetRope();
@@ -286,7 +286,7 @@ public class Net : MovingObject
 		this.animSprite.color = this.color;
 		// Assigned directly rather than through ChangeState, so a net in state 7 can be reused by
 		// a new drop.
-		this.state = 1;
+		this.state = Net.DROPPING;
 		this.gtfo = false;
 		this.isDestroyed = false;
 		this.raiseAnimating = false;
@@ -299,7 +299,7 @@ public class Net : MovingObject
 		this.animSprite.Play("netDropping");
 		this.hasDropped = false;
 		this.isFinishedOpen = true;
-		this.catchingArea.radius = 30;
+		this.catchingArea.radius = Net.MAX_CATCHING_AREA_RADIUS;
 		this.DropRope();
 	}
 
@@ -321,14 +321,14 @@ public class Net : MovingObject
 
 	public void RaiseNet(Vector2 newTarget)
 	{
-		if (this.state != 7)
+		if (this.state != Net.DESTROYED)
 		{
 			this.isOnSeaFloor = false;
 			this.target.Set(newTarget.x, newTarget.y);
 			this.raiseAnimating = true;
 			this.animSprite.Play("netRaising");
 			this.animSprite.animationCompleteDelegate = new tk2dAnimatedSprite.AnimationCompleteDelegate(this.FinishedRaise);
-			this.ChangeState(4);
+			this.ChangeState(Net.RAISING);
 		}
 	}
 
@@ -371,7 +371,7 @@ public class Net : MovingObject
 
 	public void Open()
 	{
-		this.ChangeState(2);
+		this.ChangeState(Net.OPEN);
 		this.animSprite.Play("netOpen");
 		this.animSprite.animationCompleteDelegate = new tk2dAnimatedSprite.AnimationCompleteDelegate(this.FinishedOpen);
 		this.isFinishedOpen = false;
@@ -385,33 +385,33 @@ public class Net : MovingObject
 		this.acceleration.Set(0f, 0f);
 		switch (this.state)
 		{
-		case 0:
+		case Net.IDLE:
 			break;
-		case 1:
-		case 5:
-		case 6:
+		case Net.DROPPING:
+		case Net.CLOSING:
+		case Net.DRAGGING:
 			this.acceleration += this.Arrive();
 			break;
-		case 2:
+		case Net.OPEN:
 			if (this.position.y < 25f)
 			{
 				this.isOnSeaFloor = true;
-				this.ChangeState(3);
+				this.ChangeState(Net.WAITING);
 			}
 			break;
-		case 4:
+		case Net.RAISING:
 			// Above 355 the net closes, shrinking the catching area from 30 to 20 and hiding the
 			// rope.
 			if (this.position.y > 355f)
 			{
-				this.catchingArea.radius = 20;
+				this.catchingArea.radius = Net.MIN_CATCHING_AREA_RADIUS;
 				this.animSprite.Play("netClosing");
-				this.ChangeState(5);
+				this.ChangeState(Net.CLOSING);
 				this.ResetRope();
 			}
 			this.acceleration += this.Arrive();
 			break;
-		case 7:
+		case Net.DESTROYED:
 			this.Destroyed(delta);
 			this.acceleration += this.Arrive();
 			break;
@@ -468,26 +468,26 @@ public class Net : MovingObject
 		if (this.rope.enabled)
 		{
 			// While the whale is up near the surface, the rope root follows 100 units below it.
-			if (this.world.phaleWhale.active && this.world.phaleWhale.position.y < (float)(390 + this.world.phaleWhale.KILL_PADDING))
+			if (this.world.phaleWhale.active && this.world.phaleWhale.position.y < (float)(World.SEA_HEIGHT + this.world.phaleWhale.KILL_PADDING))
 			{
 				this.rope.root.y = this.world.phaleWhale.position.y - 100f;
 			}
-			float num;
-			if (this.state == 7)
+			float moveRatio;
+			if (this.state == Net.DESTROYED)
 			{
 				this.rope.depth = this.rope.root.y - this.destroyedAnchor.y - this.animMesh.bounds.size.y * 0.5f + 2f;
-				// num scales the wave-speed change by how far the net moved since the last frame,
+				// moveRatio scales the wave-speed change by how far the net moved since the last frame,
 				// relative to the rope root height.
-				num = 2f / this.rope.root.y;
+				moveRatio = 2f / this.rope.root.y;
 			}
 			else
 			{
 				this.rope.depth = this.rope.root.y - this.position.y - this.animMesh.bounds.size.y * 0.5f + 2f;
-				num = (this.lastPosition - this.position.y) / this.rope.root.y;
+				moveRatio = (this.lastPosition - this.position.y) / this.rope.root.y;
 			}
 			switch (this.state)
 			{
-			case 1:
+			case Net.DROPPING:
 				this.ropePeriod = 5f;
 				if (this.ropeAmp < 15f)
 				{
@@ -495,10 +495,10 @@ public class Net : MovingObject
 				}
 				if (this.ropeSpeed > 15f)
 				{
-					this.ropeSpeed -= 100f * num;
+					this.ropeSpeed -= 100f * moveRatio;
 				}
 				break;
-			case 4:
+			case Net.RAISING:
 				if (this.ropeAmp > 1f)
 				{
 					this.ropeAmp -= 60f * delta;
@@ -519,7 +519,7 @@ public class Net : MovingObject
 				}
 				if (this.ropeSpeed > 5f)
 				{
-					this.ropeSpeed -= 10f * num;
+					this.ropeSpeed -= 10f * moveRatio;
 				}
 				break;
 			}
