@@ -165,13 +165,13 @@ public class StoreMode : Mode
 			{
 				fish.gtfoEnabled = false;
 				world.activeSchool.Add(fish);
-				fish.ChangeState(0);
+				fish.ChangeState(Fish.IDLE);
 				return;
 			}
 		}
 
 		timeSinceLaunch = 0;
-		world.DeploySpecialFish(900f, 195f, 0, fishType);
+		world.DeploySpecialFish(900f, 195f, Fish.IDLE, fishType);
 	}
 
 	public void RemoveFish()
@@ -267,8 +267,8 @@ public class StoreMode : Mode
 
 		// Two starter bubbles placed just above the water line, one at x 700 and one at x 400, so
 		// there is something to suck before the timed bubbles arrive.
-		world.DeployBubble(0, 50f, TUTORIAL_X_MAX, -Bubble.DIAMETER);
-		world.DeployBubble(0, 30f, LEFT_BOUNDRY, -Bubble.DIAMETER);
+		world.DeployBubble(Bubble.NORMAL, 50f, TUTORIAL_X_MAX, -Bubble.DIAMETER);
+		world.DeployBubble(Bubble.NORMAL, 30f, LEFT_BOUNDRY, -Bubble.DIAMETER);
 	}
 
 	public void LaunchMitosisFish()
@@ -332,7 +332,7 @@ public class StoreMode : Mode
 		// Five plain fish dropped from above at x 500 to give the puffer a school to protect.
 		for(int i = 0; i < 5; i++)
 		{
-			world.DeployFish(500f, -100f, 1);
+			world.DeployFish(500f, -100f, Fish.FLOCK);
 		}
 	}
 
@@ -365,12 +365,12 @@ public class StoreMode : Mode
 		timeSinceEnemyDeploy = 0;
 		for(int i = 0; i < 5; i++)
 		{
-			world.DeployFish(850f, 200f, 1);
+			world.DeployFish(850f, 200f, Fish.FLOCK);
 		}
 		world.target.Set(LEFT_BOUNDRY - 150, 195f);
 		// Enemy demos use state codes from 1000 up, so they stay clear of the Fish type values
 		// used for special fish demos.
-		state = 1000;
+		state = ItemManager.PHALE_WHALE;
 		// Starts at 6 against the 10 second threshold, so the first whale appears after about 4
 		// seconds.
 		timeSincePhaleWhale = 6;
@@ -380,7 +380,7 @@ public class StoreMode : Mode
 	{
 		ClearStore();
 		DeployBoatWave(200);
-		state = 1001;
+		state = ItemManager.PROTESTERS;
 		// Starts at 15 against the 20 second threshold, so the protester boat arrives after about
 		// 5 seconds.
 		timeSinceProtesterBoat = 15;
@@ -391,10 +391,10 @@ public class StoreMode : Mode
 		ClearStore();
 		for(int i = 0; i < 5; i++)
 		{
-			world.DeployFish(850f, 200f, 1);
+			world.DeployFish(850f, 200f, Fish.FLOCK);
 		}
 		world.target.Set(LEFT_BOUNDRY - 150, 195f);
-		state = 1002;
+		state = ItemManager.FISH_DROP;
 		timeSinceFishDrop = 3;
 
 		world.activeSchool.ChangeState(Fish.SCATTER);
@@ -408,10 +408,10 @@ public class StoreMode : Mode
 		timeSinceEnemyDeploy = 5;
 		for(int i = 0; i < 5; i++)
 		{
-			world.DeployFish(850f, 200f, 1);
+			world.DeployFish(850f, 200f, Fish.FLOCK);
 		}
 		world.target.Set(LEFT_BOUNDRY - 150, 195f);
-		state = 1003;
+		state = ItemManager.SQUID;
 		world.DeploySquid(195f);
 	}
 
@@ -423,10 +423,10 @@ public class StoreMode : Mode
 		timeSinceEnemyDeploy = 11;
 		for(int i = 0; i < 10; i++)
 		{
-			world.DeployFish(850f, 200f, 1);
+			world.DeployFish(850f, 200f, Fish.FLOCK);
 		}
 		world.target.Set(LEFT_BOUNDRY - 150, 195f);
-		state = 1004;
+		state = ItemManager.STARFISH_SHIELD;
 		world.DeployStarfishShield();
 		timeSinceMove = 0;
 	}
@@ -440,7 +440,7 @@ public class StoreMode : Mode
 		LaunchSpecialFish(Fish.SPEED_FISH);
 		LaunchSpecialFish(Fish.PUFFER_FISH);
 		LaunchSpecialFish(Fish.MITOSIS_FISH);
-		state = 1005;
+		state = ItemManager.PEARL;
 		// Can be null if no speed fish was deployed. PearlTutorial reads its position every frame.
 		previewFish = GetFish(Fish.SPEED_FISH);
 		world.target.Set(200f, 195f);
@@ -486,7 +486,7 @@ public class StoreMode : Mode
 		
 		for(int i = 0; i < count; i++)
 		{
-			world.DeployFish(bubble.position.x, bubble.position.y, 8);
+			world.DeployFish(bubble.position.x, bubble.position.y, Fish.GTFO);
 		}
 	}
 	
@@ -496,15 +496,15 @@ public class StoreMode : Mode
 		// negative y places the bubble below the water line, at most BUBBLE_SPAWN_DEPTH deep.
 		int x = Random.Range(Bubble.DIAMETER, 800 - Bubble.DIAMETER);
 		int y = -Random.Range(Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
-		world.DeployBubble(2, 50f, x, y);
+		world.DeployBubble(Bubble.FISH, 50f, x, y);
 	}
 
 	void SpeedTutorial(float delta)
 	{
 		// When the fish reaches the tapped spot it drops back to state 0.
-		if(previewFish.state != 0 && targetBounds.Contains(previewFish.position))
+		if(previewFish.state != Fish.IDLE && targetBounds.Contains(previewFish.position))
 		{
-			previewFish.ChangeState(0);
+			previewFish.ChangeState(Fish.IDLE);
 		}
 
 		if(world.activeSchool.speedFish == null)
@@ -523,17 +523,17 @@ public class StoreMode : Mode
 			{
 				// Caps the rerolls at 5. The pick is random, so it could otherwise repeat the last
 				// corner forever.
-				int dumbCheck = 0;
+				int rerolls = 0;
 
 				// Each axis favors the far value 2 to 1, because Range(0,3) returns 0, 1 or 2.
 				float x = (Random.Range(0, 3) > 0) ? TUTORIAL_X_MAX : LEFT_BOUNDRY;
 				float y = (Random.Range(0, 3) > 0) ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
 
-				while(x == lastFingerPos.x && y == lastFingerPos.y && dumbCheck < 5)
+				while(x == lastFingerPos.x && y == lastFingerPos.y && rerolls < 5)
 				{
 					x = (Random.Range(0, 3) > 0) ? TUTORIAL_X_MAX : LEFT_BOUNDRY;
 					y = (Random.Range(0, 3) > 0) ? TUTORIAL_Y_MAX : TUTORIAL_Y_MIN;
-					dumbCheck++;
+					rerolls++;
 				}
 
 				lastFingerPos.Set(x, y);
@@ -559,7 +559,7 @@ public class StoreMode : Mode
 		{
 			Bubble b = world.enabledBubbles[i];
 			// Follows the first bubble in state 1 or 2, then stops the loop.
-			if(b.state == 1 || b.state == 2)
+			if(b.state == Bubble.COIN || b.state == Bubble.FISH)
 			{
 				targetBounds.x = b.position.x;
 				targetBounds.y = b.position.y;
@@ -568,15 +568,15 @@ public class StoreMode : Mode
 			}
 		}
 
-		if(previewFish.state != 0 && targetBounds.Contains(previewFish.position))
+		if(previewFish.state != Fish.IDLE && targetBounds.Contains(previewFish.position))
 		{
-			previewFish.ChangeState(0);
+			previewFish.ChangeState(Fish.IDLE);
 		}
-		else if(previewFish.state != 1)
+		else if(previewFish.state != Fish.FLOCK)
 		{
 			// Only starts a chase toward a target below y 200.
 			if(world.enabledBubbles.Count > 0 && targetBounds.y > 200)
-				previewFish.ChangeState(1);
+				previewFish.ChangeState(Fish.FLOCK);
 		}
 	}
 
@@ -627,7 +627,7 @@ public class StoreMode : Mode
 				{
 					previewFish.SetBoundries(LEFT_BOUNDRY, 800);
 					world.activeSchool.piranha.AttackNet(net);
-					world.activeSchool.piranha.ChangeState(0);
+					world.activeSchool.piranha.ChangeState(Fish.IDLE);
 					netCount++;
 				}
 			}
@@ -635,9 +635,9 @@ public class StoreMode : Mode
 
 		// States 100 and 101 are left alone so the attack can play out. Any other state resets to
 		// 0.
-		if(previewFish.state != 0 && previewFish.state != 100 && previewFish.state != 101)
+		if(previewFish.state != Fish.IDLE && previewFish.state != PiranhaFish.ATTACK && previewFish.state != PiranhaFish.FRENZY)
 		{
-			previewFish.ChangeState(0);
+			previewFish.ChangeState(Fish.IDLE);
 		}
 	}
 
@@ -659,17 +659,17 @@ public class StoreMode : Mode
 
 		for(int i = 0; i < world.activeSchool.fishies.Count; i++)
 		{
-			if(world.activeSchool.fishies[i].type == Fish.NORMAL_FISH && world.activeSchool.fishies[i].state != 1)
+			if(world.activeSchool.fishies[i].type == Fish.NORMAL_FISH && world.activeSchool.fishies[i].state != Fish.FLOCK)
 			{
-				world.activeSchool.fishies[i].ChangeState(1);
+				world.activeSchool.fishies[i].ChangeState(Fish.FLOCK);
 			}
 		}
 
 		if(world.activeSchool.puffer != null && !world.activeSchool.puffer.inflated)
 		{
-			if(previewFish.state != 0)
+			if(previewFish.state != Fish.IDLE)
 			{
-				previewFish.ChangeState(0);
+				previewFish.ChangeState(Fish.IDLE);
 			}
 
 			if(world.enabledSharks.Count < 1)
@@ -696,7 +696,7 @@ public class StoreMode : Mode
 					if(world.finger.hasTapped)
 					{
 						world.activeSchool.puffer.Inflate();
-						world.activeSchool.puffer.ChangeState(0);
+						world.activeSchool.puffer.ChangeState(Fish.IDLE);
 					}
 				}
 			}
@@ -706,15 +706,15 @@ public class StoreMode : Mode
 	/// <summary>
 	/// Keeps the rainbow fish swimming. If it climbs above y 170, it is sent back down to y 200.
 	/// </summary>
-	void RaindbowTutorial(float delta)
+	void RainbowTutorial(float delta)
 	{
-		if(previewFish.state != 0)
-			previewFish.ChangeState(0);
+		if(previewFish.state != Fish.IDLE)
+			previewFish.ChangeState(Fish.IDLE);
 
 		if(previewFish.position.y < 170f)
 		{
 			world.target.Set(previewFish.position.x, 200f);	
-			previewFish.ChangeState(1);
+			previewFish.ChangeState(Fish.FLOCK);
 		}
 
 
@@ -753,7 +753,7 @@ public class StoreMode : Mode
 
 				if(world.finger.hasTapped)
 				{
-					previewFish.ChangeState(0);
+					previewFish.ChangeState(Fish.IDLE);
 					world.activeSchool.RainbowAttack(targetCrab);
 					timeSinceBeam = 0;
 				}
@@ -894,7 +894,7 @@ public class StoreMode : Mode
 		if(world.activeSchool.fishies.Count < 10)
 		{
 			// Tops the school up by one fish per frame until it holds 10.
-			world.DeployFish(850f, 200f, 1);
+			world.DeployFish(850f, 200f, Fish.FLOCK);
 		}
 
 		// Checked every frame so the shield demo shows predators catching fish.
@@ -928,7 +928,7 @@ public class StoreMode : Mode
 				Fish puffer = GetFish(Fish.PUFFER_FISH);
 				if(puffer != null)
 				{
-					puffer.ChangeState(0);
+					puffer.ChangeState(Fish.IDLE);
 				}
 				world.activeSchool.SpeedFishCanDashDemo(world.target);
 			}
@@ -954,15 +954,15 @@ public class StoreMode : Mode
 	
 	public void FishDrop()
 	{
-		int pos1 = 200;
-		int pos2 = 800;
-		// Five drops: the first two arguments start at 200 and 800 and rise by 100 per drop,
+		int x = 200;
+		int y = 800;
+		// Five drops: x and y start at 200 and 800 and rise by 100 per drop,
 		// ending at 600 and 1200.
 		for(int i = 0; i < 5; i++)
 		{
-			world.DeployFishDrop(pos1, pos2, 6);
-			pos2 += 100;
-			pos1 += 100;
+			world.DeployFishDrop(x, y, Fish.FALL);
+			y += 100;
+			x += 100;
 		}
 	}
 	
@@ -1010,35 +1010,35 @@ public class StoreMode : Mode
 					
 				case Fish.PUFFER_FISH:
 					// The puffer demo waits 2 seconds after launch so the dropped fish can arrive.
-					if(timeSinceLaunch > 2)
+					if(timeSinceLaunch > PUFFER_START_TIME)
 						PufferTutorial();
 					break;
 					
 				case Fish.RAINBOW_FISH:
-					RaindbowTutorial(delta);
+					RainbowTutorial(delta);
 					break;
 					
-				case 1000:
+				case ItemManager.PHALE_WHALE:
 					PhaleWhaleTutorial(delta);
 					break;
 				
-				case 1001:
+				case ItemManager.PROTESTERS:
 					ProtesterTutorial(delta);
 					break;
 					
-				case 1002:
+				case ItemManager.FISH_DROP:
 					FishDropTutorial(delta);
 					break;
 					
-				case 1003:
+				case ItemManager.SQUID:
 					SquidTutorial(delta);
 					break;
 					
-				case 1004:
+				case ItemManager.STARFISH_SHIELD:
 					StarfishShieldTutorial(delta);
 					break;
 					
-				case 1005:
+				case ItemManager.PEARL:
 					PearlTutorial(delta);
 					break;
 			}
@@ -1063,13 +1063,13 @@ public class StoreMode : Mode
 		
 		int randomX = Random.Range(LEFT_BOUNDRY, 800 - Bubble.DIAMETER);
 		int randomY = -Random.Range(Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
-		// The price shown is a random value from 20 up to 49, since the upper bound is excluded.
-		int randomPriceDisplay = Random.Range(TOUCH_PADDING, 50);
+		// The speed is a random value from 20 up to 49, since the upper bound is excluded.
+		int randomSpeed = Random.Range(TOUCH_PADDING, 50);
 		
-		if(nextBubbleTime > 2)
+		if(nextBubbleTime > BUBBLE_TIME)
 		{
 			nextBubbleTime = 0;
-			world.DeployBubble(0, randomPriceDisplay, randomX, randomY);
+			world.DeployBubble(Bubble.NORMAL, randomSpeed, randomX, randomY);
 		}
 		
 		for(int i = 0; i < world.enabledBubbles.Count; i++)
