@@ -149,7 +149,7 @@ public class World : MonoBehaviour {
 
 
 	public void DeployBoat(bool startFromRight, float worldTargetX, float initialSpeed) {
-		DeployBoat(startFromRight, worldTargetX, initialSpeed, 0);
+		DeployBoat(startFromRight, worldTargetX, initialSpeed, Boat.IDLE);
 	}
 	
 	public void DeployBoat(bool startFromRight, float worldTargetX, float initialSpeed, int newState) {
@@ -222,7 +222,7 @@ public class World : MonoBehaviour {
 	}
 
 	public void DeployFish(float x, float y) {
-		DeployFish(x,y,0);
+		DeployFish(x,y,Fish.IDLE);
 	}
 
 	public void DeployFish(float x, float y, int state) {
@@ -322,7 +322,7 @@ public class World : MonoBehaviour {
 	
 
 	public void DeployShark(bool startOnRight, float speed, float height) {
-		DeployShark(startOnRight, speed, 0, height);
+		DeployShark(startOnRight, speed, Shark.IDLE, height);
 	}
 	
 	public void DeployShark(bool startOnRight, float speed, int newState, float height) {
@@ -411,7 +411,7 @@ public class World : MonoBehaviour {
 		if(enabledFish.Contains(fishToRemove)) {
 			// Type 0 is a plain fish; any other type goes back to the special pool so
 			// DeploySpecialFish can find it again.
-			if(fishToRemove.type == 0) {
+			if(fishToRemove.type == Fish.NORMAL_FISH) {
 				disabledFish.Add(fishToRemove);
 			} else {
 				specialFish.Add(fishToRemove);
