@@ -87,7 +87,7 @@ public class StarfishShield
 		{
 			// Sharks are attacked only in states 1 and 2, and each shark only once, because of
 			// starfished.
-			if (shark.state == 2 || shark.state == 1) 
+			if (shark.state == Shark.ATTACK_SECTION || shark.state == Shark.ATTACK_FISH) 
 			{
 				useCount++;
 				int attackables = 0;
@@ -247,13 +247,13 @@ public class StarfishShield
 		switch (spawnSide)
 		{
 		case SPAWN_BOTTOM:
-			temp.Set (Random.Range (0, 800), -Random.Range (0, SPAWN_PADDING));
+			temp.Set (Random.Range (0, World.WIDTH), -Random.Range (0, SPAWN_PADDING));
 			break;
 		case SPAWN_RIGHT:
-			temp.Set (800.0f + Random.Range (tfMain.cameraXOffset, 50 + tfMain.cameraXOffset), Random.Range (0, 390));
+			temp.Set (World.WIDTH + Random.Range (tfMain.cameraXOffset, SPAWN_PADDING + tfMain.cameraXOffset), Random.Range (0, World.SEA_HEIGHT));
 			break;
 		case SPAWN_LEFT:
-			temp.Set (-Random.Range (tfMain.cameraXOffset, 50 + tfMain.cameraXOffset), Random.Range (0, 390));
+			temp.Set (-Random.Range (tfMain.cameraXOffset, SPAWN_PADDING + tfMain.cameraXOffset), Random.Range (0, World.SEA_HEIGHT));
 			break;		
 		}
 		// Vector2 is a struct, so the caller gets a copy of temp.
