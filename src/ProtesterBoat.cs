@@ -29,7 +29,7 @@ public class ProtesterBoat : Boat
 
         gameObject.SetActiveRecursively(false);
 
-        maxAccel = 600f;
+        maxAccel = MAX_ACCELERATION;
         speed = 0;
         state = IDLE;
         active = false;
@@ -45,13 +45,13 @@ public class ProtesterBoat : Boat
         velocity.Set(0f, 0f);
         acceleration.Set(0f, 0f);
         maxWaitTime = 5f;
-        position.Set(-100f, 390f);
+        position.Set(-100f, World.SEA_HEIGHT);
 
         boatAnim.Play("greenpeace");
         spawnedLeft = true;
 
-        target.Set(400f, 390f);
-        maxSpeed = 100;
+        target.Set(400f, World.SEA_HEIGHT);
+        maxSpeed = DEFAULT_MAX_SPEED;
         active = true;
         state = TO_WAYPOINT;
     }
@@ -62,7 +62,7 @@ public class ProtesterBoat : Boat
         // Setting the wait time to its limit makes ToWayPoint remove the boat on arrival instead
         // of stopping to wait again.
         timeWaiting = maxWaitTime;
-        target.Set(900f, 390f);
+        target.Set(900f, World.SEA_HEIGHT);
         maxSpeed = GTFO_MAX_SPEED;
         ChangeState(TO_WAYPOINT);
     }
@@ -105,7 +105,7 @@ public class ProtesterBoat : Boat
         // so reaching that point removes it.
         if (timeWaiting > maxWaitTime)
         {
-            target.Set(900f, 390f);
+            target.Set(900f, World.SEA_HEIGHT);
             ChangeState(TO_WAYPOINT);
         }
     }
