@@ -115,7 +115,7 @@ public class Bubble : MovingObject {
 		ChangeState(newState);
 		position.Set(x, y);
 		target.x = x;
-		target.y = 480f;
+		target.y = World.HEIGHT;
 		maxAccel = MAX_ACCELERATION;
 		popped = false;
 		suctionApplied = false;
@@ -350,17 +350,17 @@ public class Bubble : MovingObject {
 	/// </summary>
 	string GetFishAnim(int fish) {
 		switch(fish) {
-		case 1:
+		case Fish.SPEED_FISH:
 			return speedFishAnim;
-		case 2:
+		case Fish.SUCTION_FISH:
 			return suckerFishAnim;
-		case 3:
+		case Fish.MITOSIS_FISH:
 			return mitosisFishAnim;
-		case 5:
+		case Fish.RAINBOW_FISH:
 			return rainbowFishAnim;
-		case 6:
+		case Fish.PUFFER_FISH:
 			return pufferFishAnim;
-		case 4:
+		case Fish.PIRANHA_FISH:
 			return piranhaFishAnim;
 		default:
 			return fishAnim;
