@@ -76,12 +76,12 @@ public class MovingObject
 	{
 		MovingObject.temp.x = boundingCircle.x;
 		MovingObject.temp.y = boundingCircle.y;
-		float num = Vector2.Distance(this.position, MovingObject.temp);
+		float distance = Vector2.Distance(this.position, MovingObject.temp);
 		if (this.position.y > boundingCircle.y)
 		{
 			this.position.y = this.position.y - 1.5f;
 		}
-		if (num > boundingCircle.radius)
+		if (distance > boundingCircle.radius)
 		{
 			// Shift to the circle's origin, scale to unit length, stretch to the radius and shift
 			// back; e.g. centre (0,0), radius 10, position (20,0) gives (10,0).
@@ -129,8 +129,7 @@ public class MovingObject
 
 	public void SetSeekTarget(Vector3 target)
 	{
-		Vector2 seekTarget = new Vector2(target.x, target.y);
-		this.seekTarget = seekTarget;
+		this.seekTarget = new Vector2(target.x, target.y);
 	}
 
 	public void SetSeekTarget(Vector2 target)
