@@ -24,7 +24,7 @@ protected virtual void GameOver()
 {
 }
 
-public virtual void SingleTap(UnityEngine.Vector2 singeTapPos)
+public virtual void SingleTap(UnityEngine.Vector2 singleTapPos)
 {
 }
 
