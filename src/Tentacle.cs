@@ -101,7 +101,7 @@ public class Tentacle : MonoBehaviour {
 	 }
 	 
 	 //calculates our step increment
-	 stepIncrement = (float)length/(float)vertexCount * (float)direction;
+	 stepIncrement = length/(float)vertexCount * (float)direction;
 
   }
 
