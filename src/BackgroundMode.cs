@@ -47,7 +47,7 @@ public class BackgroundMode : Mode {
 		
 		// State 0 is the school's resting state; TouchDragged and SingleTap switch it to 1, and
 		// Update resets it to 0 once the centre reaches the target.
-		world.activeSchool.ChangeState(0);
+		world.activeSchool.ChangeState(Fish.IDLE);
 		
 		// Popping with false means no fish popped it, so coins are killed rather than collected.
 		for( int i = 0; i < world.enabledBubbles.Count; i ++ ) {
@@ -61,14 +61,14 @@ public class BackgroundMode : Mode {
 	public override void TouchDragged(Vector2 touchDraggedTapPos) {
 		// move the entire school to the target towards which we traveled
 		world.TouchDragged(touchDraggedTapPos);
-		if( world.activeSchool.state != 1 ) {
-			world.activeSchool.ChangeState(1);
+		if( world.activeSchool.state != Fish.FLOCK ) {
+			world.activeSchool.ChangeState(Fish.FLOCK);
 		}
 	}
 	
 	public override void SingleTap(Vector2 singleTapPos) {
 		world.SingleTap(singleTapPos);
-		world.activeSchool.ChangeState(1);
+		world.activeSchool.ChangeState(Fish.FLOCK);
 	}	
 	
 	public override void Close() {
@@ -161,7 +161,7 @@ public class BackgroundMode : Mode {
 		targetCircle.y = world.target.y;
 		if (CollisionUtils.isColliding(world.activeSchool.centre, targetCircle))
 		{
-			world.activeSchool.ChangeState(0);
+			world.activeSchool.ChangeState(Fish.IDLE);
 		}
 		
 		if( world.enabledFish.Count < INITIAL_FISH_COUNT) {

@@ -641,12 +641,12 @@ public class Fish : MovingObject
 
 	public void Deploy(Vector2 startPosition)
 	{
-		Deploy(startPosition.x, startPosition.y, 0);
+		Deploy(startPosition.x, startPosition.y, IDLE);
 	}
 	
 	public void Deploy(float startPositionX, float startPositionY)
 	{
-		Deploy(startPositionX, startPositionY, 0);
+		Deploy(startPositionX, startPositionY, IDLE);
 	}
 	
 	public virtual void Deploy(float startPositionX, float startPositionY, int newState)

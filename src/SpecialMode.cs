@@ -136,7 +136,7 @@ public class SpecialMode : Mode
 		// Runs after the school is resized, so perk fish stay on top of the 20 regular fish.
 		SetupSpecialFish();
 		
-		world.activeSchool.ChangeState( 1 );
+		world.activeSchool.ChangeState( Fish.FLOCK );
 		
 		SetFishBounds();
 
@@ -627,9 +627,9 @@ public class SpecialMode : Mode
 		}
 
 		// State 5 is left unchanged by a tap; any other state is set back to 1.
-		if( world.activeSchool.state != 5 )
+		if( world.activeSchool.state != Fish.DASH )
 		{
-			world.activeSchool.ChangeState( 1);
+			world.activeSchool.ChangeState( Fish.FLOCK);
 		}
 		
 		StoreTapPos( singleTapPos );

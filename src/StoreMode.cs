@@ -238,7 +238,7 @@ public class StoreMode : Mode
 			}
 		}
 
-		previewFish.SetBoundries(LEFT_BOUNDRY, 800);
+		previewFish.SetBoundries(LEFT_BOUNDRY, World.WIDTH);
 		world.activeSchool.ChangeState(Fish.FLOCK);
 		state = Fish.SPEED_FISH;
 
@@ -261,7 +261,7 @@ public class StoreMode : Mode
 			}
 		}
 
-		previewFish.SetBoundries(LEFT_BOUNDRY, 800);
+		previewFish.SetBoundries(LEFT_BOUNDRY, World.WIDTH);
 		world.activeSchool.ChangeState(Fish.FLOCK);
 		state = Fish.SUCTION_FISH;
 
@@ -285,7 +285,7 @@ public class StoreMode : Mode
 			}
 		}
 
-		previewFish.SetBoundries(LEFT_BOUNDRY + 50, 800);
+		previewFish.SetBoundries(LEFT_BOUNDRY + 50, World.WIDTH);
 		world.activeSchool.ChangeState(Fish.FLOCK);
 		state = Fish.MITOSIS_FISH;
 	}
@@ -350,7 +350,7 @@ public class StoreMode : Mode
 			}
 		}
 
-		previewFish.SetBoundries(LEFT_BOUNDRY, 800);
+		previewFish.SetBoundries(LEFT_BOUNDRY, World.WIDTH);
 		world.activeSchool.ChangeState(Fish.FLOCK);
 		state = Fish.RAINBOW_FISH;
 		specialCount = 0;
@@ -494,7 +494,7 @@ public class StoreMode : Mode
 	{
 		// The x range keeps a full bubble diameter from both edges of the 800 wide area. A
 		// negative y places the bubble below the water line, at most BUBBLE_SPAWN_DEPTH deep.
-		int x = Random.Range(Bubble.DIAMETER, 800 - Bubble.DIAMETER);
+		int x = Random.Range(Bubble.DIAMETER, World.WIDTH - Bubble.DIAMETER);
 		int y = -Random.Range(Bubble.DIAMETER, BUBBLE_SPAWN_DEPTH);
 		world.DeployBubble(Bubble.FISH, 50f, x, y);
 	}
@@ -625,7 +625,7 @@ public class StoreMode : Mode
 
 				if(world.finger.hasTapped)
 				{
-					previewFish.SetBoundries(LEFT_BOUNDRY, 800);
+					previewFish.SetBoundries(LEFT_BOUNDRY, World.WIDTH);
 					world.activeSchool.piranha.AttackNet(net);
 					world.activeSchool.piranha.ChangeState(Fish.IDLE);
 					netCount++;
@@ -803,7 +803,7 @@ public class StoreMode : Mode
 			{
 				x = 0;
 
-				while(x < 800)
+				while(x < World.WIDTH)
 				{	
 					x += Random.Range(40, 80);
 					if(!world.collisionManager.PointInsideCrabX(x))
@@ -814,7 +814,7 @@ public class StoreMode : Mode
 			}
 			else
 			{
-				x = 800;
+				x = World.WIDTH;
 				while(x > 0)
 				{	
 					x -= Random.Range(40, 80);
