@@ -9,7 +9,7 @@ using System.Linq;
 public class NormalMode : Mode {
 
     /// <summary>
-    /// Only the _2 distance is read in the shown code; DoubleTap compares against it.
+    /// Only the _2 distance is read; DoubleTap compares against it.
     /// </summary>
     private readonly int ALLOWED_DASH_DIST_FROM_SCHOOL = 15;
     private readonly int ALLOWED_DASH_DIST_FROM_SCHOOL_2 = 30;
@@ -44,7 +44,7 @@ public class NormalMode : Mode {
     private float nextBubbleTime;
     private float nextScoreTime;
     /// <summary>
-    /// Reset to 50 on each Open and not read in the shown code.
+    /// Reset to 50 on each Open and never read.
     /// </summary>
     private int chanceToSpawnBoat;
 
@@ -319,8 +319,7 @@ public class NormalMode : Mode {
     }
 
     /// <summary>
-    /// Places crabs along the width of the chosen cell; only indices 0-2 are passed in the shown
-    /// code.
+    /// Places crabs along the width of the chosen cell; only indices 0-2 are passed.
     /// </summary>
     private void AttackBottomSection(int index, int count) {
 		float x = sections[index].x - sections[index].width/2;
@@ -559,7 +558,7 @@ public class NormalMode : Mode {
 
         int liveCount = world.enabledBoats.Count + world.enabledSharks.Count + world.enabledCrabs.Count;
         if (liveCount < GetMaxOnScreen()) {
-            // Indexes the front without checking the count; the only shown caller adds an entry
+            // Indexes the front without checking the count; the only caller adds an entry
             // just before calling.
             if (attackQueue[0] == ATTACK_RANDOM) {
                 RandomAttack();
